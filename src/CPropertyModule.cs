@@ -1,0 +1,451 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace RENVOTIX
+{
+    /// <summary>
+    /// Sends a single value; the changed flag decides whether PROPERTY updates include it.
+    /// </summary>
+    internal class CPropertyBasicModuleSerializer<T>
+        : IPropertyModuleSerializer, IDisposable
+    {
+        private CPropertyBasicTypeModule<T> m_oData;
+        private bool m_bChanged;
+
+        public ushort ModuleID
+        {
+            get;
+        }
+
+        public EPropertyFieldType Type
+        {
+            get { return EPropertyFieldType.EPF_Basic; }
+        }
+
+        public CPropertyModule Module
+        {
+            get { return m_oData; }
+        }
+
+        /// <summary>
+        /// Marks the module dirty before notifying, so a handler that marshals changes already sees
+        /// it; the new value is passed as default(T), only the previous value is real.
+        /// </summary>
+        private void _OnChange(T oPrev, byte btTag)
+        {
+            m_bChanged = true;
+            ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_ValueChanged, default(T), oPrev, btTag);
+        }
+
+        public void Dispose()
+        {
+            m_oData.Dispose();
+            m_oData = null;
+        }
+
+        public void MarshalAllFields(COctStream os, byte btSerializerTag)
+        {
+            // The full snapshot is wrapped in its own nested stream; both tags write the same ID
+            // and value layout.
+            os.WriteValueEx(os =>
+                {
+                    switch (btSerializerTag)
+                    {
+                        case COctSerializer<T>.BRIEF:
+                            os.WriteValue(ModuleID);
+                            os.WriteValue(m_oData.Value);
+
+                            break;
+
+                        case COctSerializer<T>.PROPERTY:
+                            os.WriteValue(ModuleID);
+                            os.WriteValue(m_oData.Value);
+
+                            break;
+                    }
+                }
+            );
+        }
+
+        /// <summary>
+        /// BRIEF always writes the value; PROPERTY writes nothing at all when unchanged, so the
+        /// reader must allow a missing entry.
+        /// </summary>
+        public void MarshalChangedFields(COctStream os, byte btSerializerTag)
+        {
+            switch(btSerializerTag)
+            {
+                case COctSerializer<T>.BRIEF:
+                    {
+                        os.WriteValue(ModuleID);
+                        os.WriteValue(m_oData.Value);
+                    }
+                    break;
+
+                case COctSerializer<T>.PROPERTY:
+                    {
+                        if (m_bChanged == true)
+                        {
+
+                            os.WriteValue(ModuleID);
+                            os.WriteValue(m_oData.Value);
+                        }
+                    }
+                    break;
+            }
+        }
+
+        public void ResetChangedFields()
+        {
+            m_bChanged = false;
+        }
+
+        public bool IsAnyFieldChanged()
+        {
+            return m_bChanged;
+        }
+
+        /// <summary>
+        /// Hash uses only the ID while Equals between serializers compares values, so equal objects
+        /// may hash differently.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return m_oData.ID.GetHashCode();
+        }
+        public override bool Equals(object obj)
+        {
+            if (obj is CPropertyBasicModuleSerializer<T> po)
+                return EqualityComparer<T>.Default.Equals(m_oData.Value, po.m_oData.Value);
+
+            // Comparing to a bare module matches by ID, not by value.
+            if (obj is CPropertyModule po1)
+                return m_oData.ID.Equals(po1.ID);
+
+            return false;
+        }
+
+        public override string ToString()
+        {
+            return m_oData.ID.ToString();
+        }
+    }
+
+    /// <summary>
+    /// Sends a dictionary; m_oChangedKeys records keys added or changed since the last reset.
+    /// </summary>
+    internal class CPropertyDictionaryModuleSerializer<TKey, TValue>
+        : IPropertyModuleSerializer, IDisposable
+    {
+        private static bool m_bIsValueSerializerOctData;
+
+        private CPropertyDictionaryModule<TKey, TValue> m_oData;
+        private Dictionary<TKey, bool> m_oChangedKeys;
+
+        public ushort ModuleID
+        {
+            get;
+        }
+
+        public EPropertyFieldType Type
+        {
+            get { return EPropertyFieldType.EPF_Dictionary; }
+        }
+
+        public CPropertyModule Module
+        {
+            get { return m_oData; }
+        }
+
+        /// <summary>
+        /// Runs once per closed TKey/TValue; values must be IOctData, a value type or string,
+        /// anything else is only logged.
+        /// </summary>
+        static CPropertyDictionaryModuleSerializer()
+        {
+            bool bIsValueSerializerOctData = typeof(IOctData).IsAssignableFrom(typeof(TValue));
+            if (bIsValueSerializerOctData == false)
+            {
+                if (!typeof(TValue).IsValueType && typeof(TValue) != typeof(string))
+                    Debug.LogError($"{typeof(CPropertyDictionaryModule<TKey, TValue>)}의 Value는 Octdata가 아니므로 T는 valuetype 또는 string type만을 지원합니다");
+            }
+
+            m_bIsValueSerializerOctData = bIsValueSerializerOctData;
+        }
+
+        private void _OnItemChanged(TKey key, EPropertyDictionaryEvent events, TValue prevItemValue, byte btTag)
+        {
+            switch (events)
+            {
+                // Changed and added keys are marked dirty before notifying so handlers see them as
+                // pending.
+                case EPropertyDictionaryEvent.EPD_ItemChanged:
+                    m_oChangedKeys[key] = true;
+
+                    ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DictionaryTableItemValueChanged, key, prevItemValue, btTag);
+                    break;
+
+                case EPropertyDictionaryEvent.EPD_ItemAdded:
+                    m_oChangedKeys[key] = true;
+
+                    ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DictionaryTableItemValueAdded, key, default(TValue), btTag);
+                    break;
+
+                // The notification goes out before the key is dropped, and a removed key is then
+                // never sent as a change.
+                case EPropertyDictionaryEvent.EPD_ItemRemoved:
+                    ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DictionaryTableItemValueRemoved, key, prevItemValue, btTag);
+                    m_oChangedKeys.Remove(key);
+                    break;
+
+                // Clearing drops every pending change; the cleared table is not announced through
+                // MarshalChangedFields.
+                case EPropertyDictionaryEvent.EPD_ItemTableCleared:
+                    ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DictionaryTableValueCleared, key, prevItemValue, btTag);
+                    m_oChangedKeys.Clear();
+                    break;
+            }
+        }
+
+        public void Dispose()
+        {
+            m_oData.Dispose();
+            m_oData = null;
+        }
+
+        public void MarshalAllFields(COctStream os, byte btSerializerTag)
+        {
+            os.WriteValue(ModuleID);
+
+            if (m_bIsValueSerializerOctData == true)
+                os.WriteValue((IOctData)m_oData);
+            else
+                os.WriteValue(m_oData as Dictionary<TKey, TValue>);
+        }
+
+        /// <summary>
+        /// Layout: ID, count, then key and value for each changed key still in the table.
+        /// </summary>
+        public void MarshalChangedFields(COctStream os, byte btSerializerTag)
+        {
+            os.WriteValue(ModuleID);
+
+            // An empty table writes count 0 even if keys are still marked dirty.
+            if (m_oData.Count == 0)
+            {
+                os.WriteValue(0);
+                return;
+            }
+
+            // The count comes from the dirty set while the loop writes only keys still present, so
+            // the two must stay in step or the reader drifts.
+            os.WriteValue(m_oChangedKeys.Count);
+
+            foreach (var oItem in m_oData)
+            {
+                if (m_oChangedKeys.ContainsKey(oItem.Key) == false)
+                    continue;
+
+                os.WriteValue(oItem.Key);
+
+                if (m_bIsValueSerializerOctData == true)
+                    os.WriteValue((IOctData)oItem.Value);
+                else
+                    os.WriteValue(oItem.Value);
+            }
+        }
+
+        /// <summary>
+        /// Call after sending; otherwise the same keys go out again next time.
+        /// </summary>
+        public void ResetChangedFields()
+        {
+            m_oChangedKeys.Clear();
+        }
+
+        public bool IsAnyFieldChanged()
+        {
+            return m_oChangedKeys.Count > 0;
+        }
+    }
+
+    /// <summary>
+    /// Like the dictionary serializer, keyed by (key, sub-key) pairs.
+    /// </summary>
+    internal class CPropertyDKDictionaryModuleSerializer<TKey, TSubKey, TValue>
+       : IPropertyModuleSerializer, IDisposable
+    {
+        private static bool m_bIsValueSerializerOctData;
+
+        private CPropertyDKDictionaryModule<TKey, TSubKey, TValue> m_oData;
+        private Dictionary<KeyValuePair<TKey, TSubKey>, bool> m_oChangedKeys;
+
+        public ushort ModuleID
+        {
+            get;
+        }
+
+        public EPropertyFieldType Type
+        {
+            get { return EPropertyFieldType.EPF_DKDictionary; }
+        }
+
+        public CPropertyModule Module
+        {
+            get { return m_oData; }
+        }
+
+        /// <summary>
+        /// Runs once per closed type arguments; values must be IOctData, a value type or string,
+        /// anything else is only logged.
+        /// </summary>
+        static CPropertyDKDictionaryModuleSerializer()
+        {
+            bool bIsValueSerializerOctData = typeof(IOctData).IsAssignableFrom(typeof(TValue));
+            if (bIsValueSerializerOctData == false)
+            {
+                if (!typeof(TValue).IsValueType && typeof(TValue) != typeof(string))
+                    Debug.LogError($"{typeof(CPropertyDKDictionaryModule<TKey, TSubKey, TValue>)}의 Value는 Octdata가 아니므로 T는 valuetype 또는 string type만을 지원합니다");
+            }
+
+            m_bIsValueSerializerOctData = bIsValueSerializerOctData;
+        }
+
+        private void _OnItemChanged(TKey key, TSubKey subKey, EPropertyDKDictionaryEvent events, TValue prevItemValue, byte btTag)
+        {
+            switch (events)
+            {
+                case EPropertyDKDictionaryEvent.EPDD_ItemChanged:
+                    // The pair is the dirty key, so the same key with another sub-key is tracked
+                    // apart.
+                    m_oChangedKeys[new KeyValuePair<TKey, TSubKey>(key, subKey)] = true;
+
+                    ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DoubleDictionaryTableItemValueChanged, key, subKey, prevItemValue, btTag);
+                    break;
+
+                case EPropertyDKDictionaryEvent.EPDD_ItemAdded:
+                    m_oChangedKeys[new KeyValuePair<TKey, TSubKey>(key, subKey)] = true;
+
+                    ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DoubleDictionaryTableItemValueAdded, key, subKey, default(TValue), btTag);
+                    break;
+
+                case EPropertyDKDictionaryEvent.EPDD_ItemRemoved:
+                    ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DoubleDictionaryTableItemValueRemoved, key, subKey, prevItemValue, btTag);
+
+                    m_oChangedKeys.Remove(new KeyValuePair<TKey, TSubKey>(key, subKey));
+                    break;
+
+                // Announced with the single-key cleared event; every pending change is dropped.
+                case EPropertyDKDictionaryEvent.EPDD_ItemTableCleared:
+                    ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DictionaryTableValueCleared, key, subKey, prevItemValue, btTag);
+
+                    m_oChangedKeys.Clear();
+                    break;
+            }
+        }
+
+        public void Dispose()
+        {
+            m_oData.Dispose();
+            m_oData = null;
+        }
+
+        public void MarshalAllFields(COctStream os, byte btSerializerTag)
+        {
+            switch (btSerializerTag)
+            {
+                // BRIEF sends the whole table as raw pairs in a nested stream.
+                case COctSerializer<TValue>.BRIEF:
+                    os.WriteValueEx<COctStream>(os =>
+                        {
+                            os.WriteValue(ModuleID);
+
+                            if (m_bIsValueSerializerOctData == true)
+                            {
+                                os.WriteValue((IOctData)m_oData);
+                            }
+                            else
+                                os.WriteValue(m_oData.Dictionary as Dictionary<KeyValuePair<TKey, TSubKey>, TValue>);
+                        }
+                    );
+
+                    break;
+
+                // PROPERTY checks keys and values first, then lets the module write its own layout
+                // unless values are IOctData.
+                case COctSerializer<TValue>.PROPERTY:
+                    m_oData.VerifyKeyValue(null, out Dictionary<KeyValuePair<TKey, TSubKey>, TValue> oCleanedDictionary);
+
+                    os.WriteValueEx(os =>
+                        {
+                            os.WriteValue(ModuleID);
+
+                            if (m_bIsValueSerializerOctData == true)
+                            {
+                                os.WriteValue((IOctData)m_oData);
+                            }
+                            else
+                                m_oData.Marshal(os);
+                        }
+                    );
+
+                    break;
+            }
+        }
+
+        public void MarshalChangedFields(COctStream os, byte btSerializerTag)
+        {
+            switch (btSerializerTag)
+            {
+                // BRIEF never sends a delta; it always repeats the full table.
+                case COctSerializer<TValue>.BRIEF:
+                    MarshalAllFields(os, btSerializerTag);
+                    break;
+
+                case COctSerializer<TValue>.PROPERTY:
+                    os.WriteValueEx(os =>
+                        {
+                            os.WriteValue(ModuleID);
+
+                            // The return leaves only the nested-stream writer, which still closes
+                            // with ID and a zero count.
+                            if (m_oData.Count == 0)
+                            {
+                                os.WriteValue(0);
+                                return;
+                            }
+
+                            // The count is taken from the dirty set but only pairs still in the
+                            // table are written, so both must match.
+                            os.WriteValue(m_oChangedKeys.Count);
+
+                            foreach (var oItem in m_oData.Dictionary)
+                            {
+                                if (m_oChangedKeys.ContainsKey(oItem.Key) == false)
+                                    continue;
+
+                                os.WriteValue(oItem.Key);
+
+                                if (m_bIsValueSerializerOctData == true)
+                                    os.WriteValue((IOctData)oItem.Value);
+                                else
+                                    os.WriteValue(oItem.Value);
+                            }
+                        }
+                    );
+                    break;
+            }
+        }
+
+        public void ResetChangedFields()
+        {
+            m_oChangedKeys.Clear();
+        }
+
+        public bool IsAnyFieldChanged()
+        {
+            return m_oChangedKeys.Count > 0;
+        }
+    }
+}
