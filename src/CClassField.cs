@@ -10,6 +10,11 @@ namespace RENVOTIX
     {
         private readonly Func<T_CLASS, T_TYPE> m_cbGetter;
 
+        public CClassField(Func<T_CLASS, T_TYPE> cbGetter)
+        {
+            m_cbGetter = cbGetter;
+        }
+
         /// <summary>
         /// The marshal is looked up by T_TYPE on each call, so that type must be registered with
         /// the marshal manager.

@@ -15,7 +15,7 @@ namespace RENVOTIX
 
         public void Marshal(COctStream os, byte btPropertyType, sbyte data)
         {
-            os.b((byte)(data));
+            os.u08((byte)(data));
         }
 
         public void Unmarshal(COctStream os, byte btPropertyType, ref sbyte data)

@@ -9,12 +9,24 @@ namespace RENVOTIX
 
         public EOctDataType DataType => EOctDataType.OBJECT;
 
+        public CObjectOctMarshal(IPropertyObjectField<T>[] aFields)
+        {
+            m_oFields = aFields;
+        }
+
         public void Marshal(COctStream os, byte btPropertyType, T data)
         {
+            foreach (IPropertyObjectField<T> oField in m_oFields)
+                oField.MarshalTo(os, btPropertyType, data);
         }
 
         public void Unmarshal(COctStream os, byte btPropertyType, ref T data)
         {
+            if (data == null)
+                data = new T();
+
+            foreach (IPropertyObjectField<T> oField in m_oFields)
+                oField.UnmarshalFrom(os, btPropertyType, data);
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Runtime.CompilerServices;
+
 namespace RENVOTIX
 {
     /// <summary>
@@ -11,10 +13,14 @@ namespace RENVOTIX
 
         public void Marshal(COctStream os, byte btPropertyType, TEnum data)
         {
+            CPropertySerializerOctMarshalManager.GetMarshal<TUnderlying>().Marshal(os, btPropertyType, Unsafe.As<TEnum, TUnderlying>(ref data));
         }
 
         public void Unmarshal(COctStream os, byte btPropertyType, ref TEnum data)
         {
+            TUnderlying oValue = default(TUnderlying);
+            CPropertySerializerOctMarshalManager.GetMarshal<TUnderlying>().Unmarshal(os, btPropertyType, ref oValue);
+            data = Unsafe.As<TUnderlying, TEnum>(ref oValue);
         }
     }
 }

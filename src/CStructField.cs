@@ -11,6 +11,12 @@ namespace RENVOTIX
         private readonly Func<T_CLASS, T_TYPE> m_cbGetter;
         private readonly Action<T_CLASS, T_TYPE> m_cbSetter;
 
+        public CStructField(Func<T_CLASS, T_TYPE> cbGetter, Action<T_CLASS, T_TYPE> cbSetter)
+        {
+            m_cbGetter = cbGetter;
+            m_cbSetter = cbSetter;
+        }
+
         public void MarshalTo(COctStream os, byte btPropertyType, T_CLASS oObject)
         {
             IPropertyOctMarshal<T_TYPE> marshal = CPropertySerializerOctMarshalManager.GetMarshal<T_TYPE>();
