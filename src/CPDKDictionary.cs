@@ -7,8 +7,7 @@ namespace RENVOTIX
 	public partial class CPDKDictionary<TKey, TSubKey, TValue> : CPropertyObject, IDoubleKeyDictionary<TKey, TSubKey, TValue>, ICollection<SDoubleKeyValue<TKey, TSubKey, TValue>>, IEnumerable<SDoubleKeyValue<TKey, TSubKey, TValue>>, IEnumerable
 	{
 		/// <summary>
-		/// Count has a private setter but no line shown here assigns it, so it does not follow
-		/// additions or removals made through this class.
+		/// The number of values under all keys; the sub-dictionaries keep it as they change.
 		/// </summary>
 		public int Count
 		{
@@ -62,7 +61,7 @@ namespace RENVOTIX
 				{
 					// Both key hash codes are folded into the tag, so two key pairs may share a
 					// member tag.
-					_SetModified(oModule, btTag | SBCKR.MemberTag(oKey.GetHashCode(), oSubKey.GetHashCode()));
+					_SetModified(oModule, (byte)(btTag | SBCKR.MemberTag(oKey.GetHashCode(), oSubKey.GetHashCode())));
 				};
 			}
 		}
@@ -100,7 +99,7 @@ namespace RENVOTIX
 				IPropertyModule module = (IPropertyModule)oCurValue;
 				module.OnModified = delegate(CPropertyModule oModule, byte btTag1)
 				{
-					_SetModified(oModule, btTag1 | SBCKR.MemberTag(oKey.GetHashCode(), oSubKey.GetHashCode()));
+					_SetModified(oModule, (byte)(btTag1 | SBCKR.MemberTag(oKey.GetHashCode(), oSubKey.GetHashCode())));
 				};
 			}
 		}
@@ -133,7 +132,7 @@ namespace RENVOTIX
 		}
 		/// <summary>
 		/// Set overwrites without throwing: an existing pair goes through _OnModify, a new one is
-		/// added and hooked.
+		/// added, recorded and hooked as Add does.
 		/// </summary>
 		public void Set(TKey key, TSubKey subKey, TValue value)
 		{
@@ -153,6 +152,7 @@ namespace RENVOTIX
 			else
 			{
 				oSubDictionary.Add(subKey, value);
+				_SetModified(ADD_1(key, subKey));
 				_OnAdd(key, subKey, value);
 			}
 		}
@@ -211,6 +211,7 @@ namespace RENVOTIX
 				}
 			}
 			m_oItems.Clear();
+			Count = 0;
 			_SetModified(MODIFY_0());
 		}
 
@@ -258,6 +259,7 @@ namespace RENVOTIX
 				return null;
 			}
 			m_oItems.Remove(key);
+			Count -= oSubDictionary.Count;
 			foreach (var oSubKeyValue in oSubDictionary)
 			{
 				_OnRemove(key, oSubKeyValue.Key, oSubKeyValue.Value);

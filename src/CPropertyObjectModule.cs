@@ -1,0 +1,35 @@
+using System.Reflection;
+
+namespace RENVOTIX
+{
+    /// <summary>
+    /// A module made of members. When made, it hooks the modules and property objects that its
+    /// public fields hold, so that their changes reach its own OnModified; a field must therefore
+    /// be set by its initializer.
+    /// </summary>
+    public class CPropertyObjectModule : CPropertyModule
+    {
+        public CPropertyObjectModule()
+            : this(0)
+        {
+        }
+
+        public CPropertyObjectModule(byte btPropertyTag)
+            : base(btPropertyTag)
+        {
+            foreach (FieldInfo oField in GetType().GetFields())
+            {
+                object oMember = oField.GetValue(this);
+                if (oMember is CPropertyModule oModule)
+                    oModule.OnModified = _OnMemberModified;
+                else if (oMember is CPropertyObject oObject)
+                    oObject.SetChangedDelegate(this, _OnMemberModified);
+            }
+        }
+
+        private void _OnMemberModified(CPropertyModule oModule, byte btTag)
+        {
+            OnModified?.Invoke(oModule, btTag);
+        }
+    }
+}
