@@ -3,27 +3,25 @@ using System;
 namespace RENVOTIX
 {
     /// <summary>
-    /// These creators return null from Create, so no serializer is produced for basic, dictionary,
-    /// hash-set, list, linked-list or data modules through them.
+    /// Each creator binds its module of the entity's object and makes the module's serializer.
     /// </summary>
     internal class CBasicModuleSerializerCreator<T_CLASS, T_TYPE> : IPropertyModuleSerializerCreator<T_CLASS>
         where T_CLASS : CPropertyModule, new()
     {
-        /// <summary>
-        /// Readonly and never assigned beyond its initializer, so Module always reports 0.
-        /// </summary>
         public readonly ushort m_wPropertyModule = 0;
-        /// <summary>
-        /// Readonly and left null; nothing here reads it.
-        /// </summary>
         public readonly Func<T_CLASS, CPropertyBasicTypeModule<T_TYPE>> m_cbGetter = null;
+
+        public CBasicModuleSerializerCreator(ushort wPropertyModule, Func<T_CLASS, CPropertyBasicTypeModule<T_TYPE>> cbGetter)
+        {
+            m_wPropertyModule = wPropertyModule;
+            m_cbGetter = cbGetter;
+        }
 
         public ushort Module => m_wPropertyModule;
 
         public IPropertyModuleSerializer Create(CPropertyEntity<T_CLASS> oEntity)
         {
-            // Callers must handle a null serializer.
-            return null;
+            return new CPropertyBasicModuleSerializer<T_TYPE>(m_wPropertyModule, oEntity.Bind(m_wPropertyModule, m_cbGetter(oEntity.Object)));
         }
     }
 
@@ -33,29 +31,37 @@ namespace RENVOTIX
         public readonly ushort m_wPropertyModule = 0;
         public readonly Func<T_CLASS, CPropertyDictionaryModule<TKey, TValue>> m_cbGetter = null;
 
+        public CDictionaryModuleSerializerCreator(ushort wPropertyModule, Func<T_CLASS, CPropertyDictionaryModule<TKey, TValue>> cbGetter)
+        {
+            m_wPropertyModule = wPropertyModule;
+            m_cbGetter = cbGetter;
+        }
+
         public ushort Module => m_wPropertyModule;
 
         public IPropertyModuleSerializer Create(CPropertyEntity<T_CLASS> oEntity)
         {
-            return null;
+            return new CPropertyDictionaryModuleSerializer<TKey, TValue>(m_wPropertyModule, oEntity.Bind(m_wPropertyModule, m_cbGetter(oEntity.Object)));
         }
     }
 
-    /// <summary>
-    /// Null from Create, like the other creators, so the double-keyed dictionary module gets no
-    /// serializer from here.
-    /// </summary>
     internal class CDKDictionaryModuleSerializerCreator<T_CLASS, TKey, TSubKey, TValue> : IPropertyModuleSerializerCreator<T_CLASS>        
         where T_CLASS : CPropertyModule, new()
     {
         public readonly ushort m_wPropertyModule = 0;
         public readonly Func<T_CLASS, CPropertyDKDictionaryModule<TKey, TSubKey, TValue>> m_cbGetter = null;
 
+        public CDKDictionaryModuleSerializerCreator(ushort wPropertyModule, Func<T_CLASS, CPropertyDKDictionaryModule<TKey, TSubKey, TValue>> cbGetter)
+        {
+            m_wPropertyModule = wPropertyModule;
+            m_cbGetter = cbGetter;
+        }
+
         public ushort Module => m_wPropertyModule;
 
         public IPropertyModuleSerializer Create(CPropertyEntity<T_CLASS> oEntity)
         {
-            return null;
+            return new CPropertyDKDictionaryModuleSerializer<TKey, TSubKey, TValue>(m_wPropertyModule, oEntity.Bind(m_wPropertyModule, m_cbGetter(oEntity.Object)));
         }
     }
 
@@ -65,11 +71,17 @@ namespace RENVOTIX
         public readonly ushort m_wPropertyModule = 0;
         public readonly Func<T_CLASS, CPropertyHashSetModule<T>> m_cbGetter = null;
 
+        public CHashSetModuleSerializerCreator(ushort wPropertyModule, Func<T_CLASS, CPropertyHashSetModule<T>> cbGetter)
+        {
+            m_wPropertyModule = wPropertyModule;
+            m_cbGetter = cbGetter;
+        }
+
         public ushort Module => m_wPropertyModule;
 
         public IPropertyModuleSerializer Create(CPropertyEntity<T_CLASS> oEntity)
         {
-            return null;
+            return new CPropertyHashSetModuleSerializer<T>(m_wPropertyModule, oEntity.Bind(m_wPropertyModule, m_cbGetter(oEntity.Object)));
         }
     }
 
@@ -79,11 +91,17 @@ namespace RENVOTIX
         public readonly ushort m_wPropertyModule = 0;
         public readonly Func<T_CLASS, CPropertyListModule<T>> m_cbGetter = null;
 
+        public CListModuleSerializerCreator(ushort wPropertyModule, Func<T_CLASS, CPropertyListModule<T>> cbGetter)
+        {
+            m_wPropertyModule = wPropertyModule;
+            m_cbGetter = cbGetter;
+        }
+
         public ushort Module => m_wPropertyModule;
 
         public IPropertyModuleSerializer Create(CPropertyEntity<T_CLASS> oEntity)
         {
-            return null;
+            return new CPropertyListModuleSerializer<T>(m_wPropertyModule, oEntity.Bind(m_wPropertyModule, m_cbGetter(oEntity.Object)));
         }
     }
 
@@ -93,16 +111,22 @@ namespace RENVOTIX
         public readonly ushort m_wPropertyModule = 0;
         public readonly Func<T_CLASS, CPropertyLinkedListModule<T>> m_cbGetter = null;
 
+        public CLinkedListModuleSerializerCreator(ushort wPropertyModule, Func<T_CLASS, CPropertyLinkedListModule<T>> cbGetter)
+        {
+            m_wPropertyModule = wPropertyModule;
+            m_cbGetter = cbGetter;
+        }
+
         public ushort Module => m_wPropertyModule;
 
         public IPropertyModuleSerializer Create(CPropertyEntity<T_CLASS> oEntity)
         {
-            return null;
+            return new CPropertyLinkedListModuleSerializer<T>(m_wPropertyModule, oEntity.Bind(m_wPropertyModule, m_cbGetter(oEntity.Object)));
         }
     }
 
     /// <summary>
-    /// T_TYPE needs both the object-module base and IOctData, but Create still returns null.
+    /// T_TYPE needs both the object-module base and IOctData.
     /// </summary>
     internal class CDataModuleSerializerCreator<T_CLASS, T_TYPE> : IPropertyModuleSerializerCreator<T_CLASS>
         where T_CLASS : CPropertyModule, new()
@@ -111,11 +135,17 @@ namespace RENVOTIX
         public readonly ushort m_wPropertyModule = 0;
         public readonly Func<T_CLASS, T_TYPE> m_cbGetter = null;
 
+        public CDataModuleSerializerCreator(ushort wPropertyModule, Func<T_CLASS, T_TYPE> cbGetter)
+        {
+            m_wPropertyModule = wPropertyModule;
+            m_cbGetter = cbGetter;
+        }
+
         public ushort Module => m_wPropertyModule;
 
         public IPropertyModuleSerializer Create(CPropertyEntity<T_CLASS> oEntity)
         {
-            return null;
+            return new CPropertyDataModuleSerializer<T_TYPE>(m_wPropertyModule, oEntity.Bind(m_wPropertyModule, m_cbGetter(oEntity.Object)));
         }
     }
 }

@@ -14,6 +14,13 @@ namespace RENVOTIX
 
         public ushort PropertyID { get; }
 
+        public CPropertyBasicTypeFieldSerializer(ushort wPropertyID, CPropertyBasicTypeModule<T_TYPE> oData)
+        {
+            PropertyID = wPropertyID;
+            m_oData = oData;
+            m_oData.OnObjectChanged += this._OnChanged;
+        }
+
         // Event handler
         private void _OnChanged(T_TYPE obj, byte btTag)
         {

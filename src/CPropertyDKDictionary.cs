@@ -11,6 +11,7 @@ namespace RENVOTIX
     {
         Remove = 1,
         Add = 2,
-        Modify = 4
+        Modify = 4,
+        Clear = 8
     }
 }

@@ -9,7 +9,7 @@ namespace RENVOTIX
     /// </summary>
     internal class CPropertyDataModuleSerializer<T> : IPropertyModuleSerializer, IDisposable where T : CPropertyObjectModule
     {
-        private static IPropertyDataField<T>[] PropertyMap { get; set; }
+        internal static IPropertyDataField<T>[] PropertyMap { get; private set; }
 
         private static List<ushort> PropertyIDList { get; } = new List<ushort>();
 
@@ -21,9 +21,21 @@ namespace RENVOTIX
 
         public ushort ModuleID { get; }
 
-        public EPropertyFieldType Type => EPropertyFieldType.DATA;
+        public EPropertyFieldType Type => EPropertyFieldType.Object;
 
         public CPropertyModule Module => m_oData;
+
+        public CPropertyDataModuleSerializer(ushort wModuleID, T oData)
+        {
+            ModuleID = wModuleID;
+            m_oData = oData;
+            foreach (IPropertyDataField<T> item in PropertyMap)
+            {
+                IPropertyDataFieldSerializer oObserver = item.CreateDataField(oData);
+                oObserver.OnChagned += this._OnChange;
+                m_oObservers.Add(oObserver);
+            }
+        }
 
         /// <summary>
         /// Builds the property map once per T; if T lacks the initializer interface the map stays
@@ -105,14 +117,13 @@ namespace RENVOTIX
             os.Write(btSerializerTag);
             os.Write(ModuleID);
 
-            IPropertyDataField<T>[] arrPropertyMap = PropertyMap;       // Read content directly
-            foreach (IPropertyDataField<T> item in arrPropertyMap)      // Get content from data module
+            foreach (IPropertyDataFieldSerializer item in m_oObservers) // One field serializer per map entry, in map order
             {
                 // Each field repeats the serializer tag before its id, so the reader can tell
                 // field records apart.
                 os.Write(btSerializerTag);                              // Set field mark 
                 os.Write(item.PropertyID);                              // write property id
-                item.Serialize(m_oData, os);
+                item.MarshalAllFields(os, btSerializerTag);
             }
         }
 
@@ -131,12 +142,11 @@ namespace RENVOTIX
             os.Write(ModuleID);
 
             // Now, we know the data has been changed, but we do not know what field has been changed, so we MarshalAllFields here
-            IPropertyDataField<T>[] arrPropertyMap = PropertyMap;
-            foreach (IPropertyDataField<T> item in arrPropertyMap)
+            foreach (IPropertyDataFieldSerializer item in m_oObservers)
             {
                 os.Write(btSerializerTag);
                 os.Write(item.PropertyID);
-                item.Serialize(m_oData, os);
+                item.MarshalAllFields(os, btSerializerTag);
             }
         }
 

@@ -9,10 +9,15 @@ namespace RENVOTIX
 
         public void Marshal(COctStream os, byte btPropertyType, T data)
         {
+            data.MarshalTo(os, btPropertyType);
         }
 
         public void Unmarshal(COctStream os, byte btPropertyType, ref T data)
         {
+            if (data == null)
+                data = new T();
+
+            data.UnmarshalFrom(os, btPropertyType);
         }
     }
 }

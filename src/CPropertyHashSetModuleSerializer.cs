@@ -17,9 +17,17 @@ namespace RENVOTIX
 
         public ushort ModuleID { get; }
 
-        public EPropertyFieldType Type => EPropertyFieldType.HASH_SET;
+        public EPropertyFieldType Type => EPropertyFieldType.HashSet;
 
         public CPropertyModule Module => m_oData;
+
+        public CPropertyHashSetModuleSerializer(ushort wModuleID, CPropertyHashSetModule<T> oData)
+        {
+            ModuleID = wModuleID;
+            m_oData = oData;
+            m_oChangedKeys = new Dictionary<T, bool>();
+            m_oData.OnObjectChanged += this._OnItemChanged;
+        }
 
         static CPropertyHashSetModuleSerializer()
         {
@@ -34,7 +42,7 @@ namespace RENVOTIX
             // A zero tag marks a change that should not be replicated, so it is not recorded.
             if (btTag == 0) return;
 
-            if (events == EPropertySetEvent.CLEAR)
+            if (events == EPropertySetEvent.Clear)
             {
                 // A clear drops every pending key change rather than recording one entry per key.
                 m_oChangedKeys.Clear();
@@ -43,7 +51,7 @@ namespace RENVOTIX
 
             // True records a removal and false an add or update; a later event for the same key
             // overwrites the earlier one.
-            m_oChangedKeys[key] = events == EPropertySetEvent.REMOVE;
+            m_oChangedKeys[key] = events == EPropertySetEvent.Remove;
         }
 
         // Resource release
@@ -132,9 +140,7 @@ namespace RENVOTIX
         // Reset change flag
         public void ResetChangedFields()
         {
-            // Clears pending keys only when WithEvents is set; otherwise they stay pending across
-            // resets.
-            if (m_oData.WithEvents) m_oChangedKeys.Clear();
+            m_oChangedKeys.Clear();
         }
 
         // Does there have anything data changed

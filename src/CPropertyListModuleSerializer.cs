@@ -16,9 +16,16 @@ namespace RENVOTIX
 
         public ushort ModuleID { get; }
 
-        public EPropertyFieldType Type => EPropertyFieldType.LIST;
+        public EPropertyFieldType Type => EPropertyFieldType.List;
 
         public CPropertyModule Module => m_oData;
+
+        public CPropertyListModuleSerializer(ushort wModuleID, CPropertyListModule<T> oData)
+        {
+            ModuleID = wModuleID;
+            m_oData = oData;
+            m_oData.OnObjectChanged += this._OnChanged;
+        }
 
         static CPropertyListModuleSerializer()
         {

@@ -20,12 +20,19 @@ namespace RENVOTIX
 
         public EPropertyFieldType Type
         {
-            get { return EPropertyFieldType.EPF_Basic; }
+            get { return CPropertyBasicTypeModule<T>.FieldType; }
         }
 
         public CPropertyModule Module
         {
             get { return m_oData; }
+        }
+
+        public CPropertyBasicModuleSerializer(ushort wModuleID, CPropertyBasicTypeModule<T> oData)
+        {
+            ModuleID = wModuleID;
+            m_oData = oData;
+            m_oData.OnObjectChanged += _OnChange;
         }
 
         /// <summary>
@@ -40,12 +47,16 @@ namespace RENVOTIX
 
         public void Dispose()
         {
+            m_oData.OnObjectChanged -= _OnChange;
             m_oData.Dispose();
             m_oData = null;
         }
 
         public void MarshalAllFields(COctStream os, byte btSerializerTag)
         {
+            os.Write(btSerializerTag);
+            os.Write(ModuleID);
+
             // The full snapshot is wrapped in its own nested stream; both tags write the same ID
             // and value layout.
             os.WriteValueEx(os =>
@@ -69,7 +80,7 @@ namespace RENVOTIX
         }
 
         /// <summary>
-        /// BRIEF always writes the value; PROPERTY writes nothing at all when unchanged, so the
+        /// Writes what MarshalAllFields writes: BRIEF always, PROPERTY only when changed, so the
         /// reader must allow a missing entry.
         /// </summary>
         public void MarshalChangedFields(COctStream os, byte btSerializerTag)
@@ -78,8 +89,7 @@ namespace RENVOTIX
             {
                 case COctSerializer<T>.BRIEF:
                     {
-                        os.WriteValue(ModuleID);
-                        os.WriteValue(m_oData.Value);
+                        MarshalAllFields(os, btSerializerTag);
                     }
                     break;
 
@@ -88,8 +98,7 @@ namespace RENVOTIX
                         if (m_bChanged == true)
                         {
 
-                            os.WriteValue(ModuleID);
-                            os.WriteValue(m_oData.Value);
+                            MarshalAllFields(os, btSerializerTag);
                         }
                     }
                     break;
@@ -150,12 +159,20 @@ namespace RENVOTIX
 
         public EPropertyFieldType Type
         {
-            get { return EPropertyFieldType.EPF_Dictionary; }
+            get { return EPropertyFieldType.Dictionary; }
         }
 
         public CPropertyModule Module
         {
             get { return m_oData; }
+        }
+
+        public CPropertyDictionaryModuleSerializer(ushort wModuleID, CPropertyDictionaryModule<TKey, TValue> oData)
+        {
+            ModuleID = wModuleID;
+            m_oData = oData;
+            m_oChangedKeys = new Dictionary<TKey, bool>();
+            m_oData.OnObjectChanged += _OnItemChanged;
         }
 
         /// <summary>
@@ -180,13 +197,13 @@ namespace RENVOTIX
             {
                 // Changed and added keys are marked dirty before notifying so handlers see them as
                 // pending.
-                case EPropertyDictionaryEvent.EPD_ItemChanged:
+                case EPropertyDictionaryEvent.Modify:
                     m_oChangedKeys[key] = true;
 
                     ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DictionaryTableItemValueChanged, key, prevItemValue, btTag);
                     break;
 
-                case EPropertyDictionaryEvent.EPD_ItemAdded:
+                case EPropertyDictionaryEvent.Add:
                     m_oChangedKeys[key] = true;
 
                     ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DictionaryTableItemValueAdded, key, default(TValue), btTag);
@@ -194,14 +211,14 @@ namespace RENVOTIX
 
                 // The notification goes out before the key is dropped, and a removed key is then
                 // never sent as a change.
-                case EPropertyDictionaryEvent.EPD_ItemRemoved:
+                case EPropertyDictionaryEvent.Remove:
                     ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DictionaryTableItemValueRemoved, key, prevItemValue, btTag);
                     m_oChangedKeys.Remove(key);
                     break;
 
                 // Clearing drops every pending change; the cleared table is not announced through
                 // MarshalChangedFields.
-                case EPropertyDictionaryEvent.EPD_ItemTableCleared:
+                case EPropertyDictionaryEvent.Clear:
                     ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DictionaryTableValueCleared, key, prevItemValue, btTag);
                     m_oChangedKeys.Clear();
                     break;
@@ -210,25 +227,28 @@ namespace RENVOTIX
 
         public void Dispose()
         {
+            m_oData.OnObjectChanged -= _OnItemChanged;
             m_oData.Dispose();
             m_oData = null;
         }
 
         public void MarshalAllFields(COctStream os, byte btSerializerTag)
         {
+            os.WriteValue(btSerializerTag);
             os.WriteValue(ModuleID);
 
             if (m_bIsValueSerializerOctData == true)
                 os.WriteValue((IOctData)m_oData);
             else
-                os.WriteValue(m_oData as Dictionary<TKey, TValue>);
+                os.WriteValue(m_oData.Dictionary);
         }
 
         /// <summary>
-        /// Layout: ID, count, then key and value for each changed key still in the table.
+        /// Layout: tag, ID, count, then key and value for each changed key still in the table.
         /// </summary>
         public void MarshalChangedFields(COctStream os, byte btSerializerTag)
         {
+            os.WriteValue(btSerializerTag);
             os.WriteValue(ModuleID);
 
             // An empty table writes count 0 even if keys are still marked dirty.
@@ -288,12 +308,20 @@ namespace RENVOTIX
 
         public EPropertyFieldType Type
         {
-            get { return EPropertyFieldType.EPF_DKDictionary; }
+            get { return EPropertyFieldType.DoubleKeyDictionary; }
         }
 
         public CPropertyModule Module
         {
             get { return m_oData; }
+        }
+
+        public CPropertyDKDictionaryModuleSerializer(ushort wModuleID, CPropertyDKDictionaryModule<TKey, TSubKey, TValue> oData)
+        {
+            ModuleID = wModuleID;
+            m_oData = oData;
+            m_oChangedKeys = new Dictionary<KeyValuePair<TKey, TSubKey>, bool>();
+            m_oData.OnObjectChanged += _OnItemChanged;
         }
 
         /// <summary>
@@ -316,7 +344,7 @@ namespace RENVOTIX
         {
             switch (events)
             {
-                case EPropertyDKDictionaryEvent.EPDD_ItemChanged:
+                case EPropertyDKDictionaryEvent.Modify:
                     // The pair is the dirty key, so the same key with another sub-key is tracked
                     // apart.
                     m_oChangedKeys[new KeyValuePair<TKey, TSubKey>(key, subKey)] = true;
@@ -324,20 +352,20 @@ namespace RENVOTIX
                     ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DoubleDictionaryTableItemValueChanged, key, subKey, prevItemValue, btTag);
                     break;
 
-                case EPropertyDKDictionaryEvent.EPDD_ItemAdded:
+                case EPropertyDKDictionaryEvent.Add:
                     m_oChangedKeys[new KeyValuePair<TKey, TSubKey>(key, subKey)] = true;
 
                     ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DoubleDictionaryTableItemValueAdded, key, subKey, default(TValue), btTag);
                     break;
 
-                case EPropertyDKDictionaryEvent.EPDD_ItemRemoved:
+                case EPropertyDKDictionaryEvent.Remove:
                     ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DoubleDictionaryTableItemValueRemoved, key, subKey, prevItemValue, btTag);
 
                     m_oChangedKeys.Remove(new KeyValuePair<TKey, TSubKey>(key, subKey));
                     break;
 
                 // Announced with the single-key cleared event; every pending change is dropped.
-                case EPropertyDKDictionaryEvent.EPDD_ItemTableCleared:
+                case EPropertyDKDictionaryEvent.Clear:
                     ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DictionaryTableValueCleared, key, subKey, prevItemValue, btTag);
 
                     m_oChangedKeys.Clear();
@@ -347,12 +375,16 @@ namespace RENVOTIX
 
         public void Dispose()
         {
+            m_oData.OnObjectChanged -= _OnItemChanged;
             m_oData.Dispose();
             m_oData = null;
         }
 
         public void MarshalAllFields(COctStream os, byte btSerializerTag)
         {
+            os.Write(btSerializerTag);
+            os.Write(ModuleID);
+
             switch (btSerializerTag)
             {
                 // BRIEF sends the whole table as raw pairs in a nested stream.
@@ -404,6 +436,8 @@ namespace RENVOTIX
                     break;
 
                 case COctSerializer<TValue>.PROPERTY:
+                    os.Write(btSerializerTag);
+                    os.Write(ModuleID);
                     os.WriteValueEx(os =>
                         {
                             os.WriteValue(ModuleID);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 
 namespace RENVOTIX
@@ -9,6 +10,8 @@ namespace RENVOTIX
     /// </summary>
     public class CPropertyObjectModule : CPropertyModule
     {
+        private readonly List<CPropertyModule> m_oModules = new List<CPropertyModule>();
+
         public CPropertyObjectModule()
             : this(0)
         {
@@ -21,7 +24,10 @@ namespace RENVOTIX
             {
                 object oMember = oField.GetValue(this);
                 if (oMember is CPropertyModule oModule)
+                {
                     oModule.OnModified = _OnMemberModified;
+                    m_oModules.Add(oModule);
+                }
                 else if (oMember is CPropertyObject oObject)
                     oObject.SetChangedDelegate(this, _OnMemberModified);
             }
@@ -30,6 +36,11 @@ namespace RENVOTIX
         private void _OnMemberModified(CPropertyModule oModule, byte btTag)
         {
             OnModified?.Invoke(oModule, btTag);
+        }
+
+        protected override CPropertyModule _GetModule(ushort wModuleID)
+        {
+            return m_oModules.Find(o => o.ID == wModuleID) ?? this;
         }
     }
 }

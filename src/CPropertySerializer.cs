@@ -32,7 +32,27 @@ namespace RENVOTIX
 
         static CPropertySerializer()
         {
-            ModuleCreators = new List<IPropertyModuleSerializerCreator<T>>();
+            ModuleCreators = CPropertyEntity<T>.CreateModuleCreators<IPropertyModuleSerializerCreator<T>>(
+                typeof(CBasicModuleSerializerCreator<,>), typeof(CDictionaryModuleSerializerCreator<,,>),
+                typeof(CDKDictionaryModuleSerializerCreator<,,,>), typeof(CHashSetModuleSerializerCreator<,>),
+                typeof(CListModuleSerializerCreator<,>), typeof(CLinkedListModuleSerializerCreator<,>),
+                typeof(CDataModuleSerializerCreator<,>));
+        }
+
+        /// <summary>
+        /// Makes one module serializer per [CPropertyID] module field of the entity's object,
+        /// keyed and ordered by module id.
+        /// </summary>
+        public CPropertySerializer(CPropertyEntity<T> oEntity, byte btSerializerTag)
+        {
+            Entity = oEntity;
+            SerializerTag = btSerializerTag;
+            ModuleSerializers = new SortedDictionary<ushort, IPropertyModuleSerializer>();
+            foreach (IPropertyModuleSerializerCreator<T> oCreator in ModuleCreators)
+            {
+                ModuleSerializers.Add(oCreator.Module, oCreator.Create(oEntity));
+            }
+            oEntity.Object.OnModified += (oModule, btTag) => _OnChanged(btTag);
         }
 
 
@@ -62,7 +82,7 @@ namespace RENVOTIX
             }
             foreach(var module in oModules)
             {
-                module.MarshalTo(os);
+                module.MarshalAllFields(os, SerializerTag);
             }
         }
 
@@ -110,8 +130,7 @@ namespace RENVOTIX
         }
 
         /// <summary>
-        /// Selects on IsChanged, while MarshalChangedModules selects on IsMarked, so the two sets
-        /// can differ.
+        /// Selects on IsAnyFieldChanged, as MarshalChangedModules does.
         /// </summary>
         public ICollection<IPropertyModuleSerializer> GetChangedModules()
         {
@@ -119,7 +138,7 @@ namespace RENVOTIX
             ICollection<IPropertyModuleSerializer> modules = ModuleSerializers.Values;
             foreach(IPropertyModuleSerializer module in modules)
             {
-                if (module.IsChanged)
+                if (module.IsAnyFieldChanged())
                 {
                     changedModules.Add(module);
                 }
@@ -133,17 +152,17 @@ namespace RENVOTIX
         }
 
         /// <summary>
-        /// Writes every module whose IsMarked is set, in dictionary order. The marks are left in
-        /// place until ResetChangedModules runs.
+        /// Writes every changed module, in dictionary order. The marks are left in place until
+        /// ResetChangedModules runs.
         /// </summary>
         public void MarshalChangedModules(COctStream os)
         {
             ICollection<IPropertyModuleSerializer> modules = ModuleSerializers.Values;
             foreach(IPropertyModuleSerializer module in modules)
             {
-                if (module.IsMarked)
+                if (module.IsAnyFieldChanged())
                 {
-                    module.MarshalTo(os);
+                    module.MarshalChangedFields(os, SerializerTag);
                 }
             }
         }
@@ -161,7 +180,7 @@ namespace RENVOTIX
             ICollection<IPropertyModuleSerializer> modules = ModuleSerializers.Values;
             foreach(IPropertyModuleSerializer module in modules)
             {
-                module.ResetMarkIfChanged();
+                module.ResetChangedFields();
             }
             // Cleared after the loop, so an exception inside a module reset leaves the flag set.
             m_bIsAnyModuleChanged = false;
@@ -169,6 +188,11 @@ namespace RENVOTIX
 
         public void Dispose()
         {
+            foreach (IPropertyModuleSerializer module in ModuleSerializers.Values)
+            {
+                module.Dispose();
+            }
+            IsDisposed = true;
         }
     }
 }

@@ -50,6 +50,8 @@ namespace RENVOTIX
                 return _Create(typeof(CPropertyKeyValuePairOctMarshal<,>), oType.GetGenericArguments());
             if (oDefinition == typeof(SDoubleKeyValue<,,>))
                 return _Create(typeof(CPropertyDoubleKeyValueOctMarshal<,,>), oType.GetGenericArguments());
+            if (oType.IsClass && typeof(IPropertySerializerOctData).IsAssignableFrom(oType))
+                return _Create(typeof(CPropertyDataOctMarshal<>), oType);
 
             Type oCollection = oType.GetInterfaces().FirstOrDefault(o => o.IsGenericType && o.GetGenericTypeDefinition() == typeof(ICollection<>));
             if (oCollection != null && oType.GetConstructor(Type.EmptyTypes) != null)

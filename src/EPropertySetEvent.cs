@@ -12,5 +12,6 @@ namespace RENVOTIX
         Remove = 1,
         Add = 2,
         Modify = 3,
+        Clear = 4,
     }
 }
