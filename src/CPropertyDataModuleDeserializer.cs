@@ -29,7 +29,7 @@ namespace RENVOTIX
 
         public EPropertyFieldType Type
         {
-            get { return EPropertyFieldType.EPF_Data; }
+            get { return EPropertyFieldType.Object; }
         }
 
         /// <summary>

@@ -36,5 +36,15 @@ namespace RENVOTIX
             _SetModified();
             return true;
         }
+
+        /// <summary>
+        /// Reads the body its serializer writes: the count, then each item.
+        /// </summary>
+        public void Unmarshal(COctStream os)
+        {
+            int nCount = os.i32();
+            for (int n = 0; n < nCount; ++n)
+                Add(_ReadItem<T>(os));
+        }
     }
 }

@@ -19,7 +19,7 @@ namespace RENVOTIX
 
         public EPropertyFieldType Type
         {
-            get { return EPropertyFieldType.EPF_HashSet; }
+            get { return EPropertyFieldType.HashSet; }
         }
 
         /// <summary>

@@ -32,5 +32,15 @@ namespace RENVOTIX
             OnObjectChanged?.Invoke(PropertyTag);
             _SetModified();
         }
+
+        /// <summary>
+        /// Reads the body its serializer writes: the count, then each item.
+        /// </summary>
+        public void Unmarshal(COctStream os)
+        {
+            int nCount = os.i32();
+            for (int n = 0; n < nCount; ++n)
+                AddLast(_ReadItem<T>(os));
+        }
     }
 }

@@ -19,7 +19,7 @@ namespace RENVOTIX
 
         public EPropertyFieldType Type
         {
-            get { return EPropertyFieldType.EPF_LinkedList; }
+            get { return EPropertyFieldType.List; }
         }
 
         /// <summary>

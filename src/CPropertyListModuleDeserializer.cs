@@ -19,7 +19,7 @@ namespace RENVOTIX
 
         public EPropertyFieldType Type
         {
-            get { return EPropertyFieldType.EPF_List; }
+            get { return EPropertyFieldType.List; }
         }
 
         /// <summary>

@@ -10,6 +10,12 @@ namespace RENVOTIX
         public readonly ushort m_wPropertyModule;
         public readonly Func<T_CLASS, CPropertyBasicTypeModule<T_TYPE>> m_cbGetter;
 
+        public CBasicModuleDeserializerCreator(ushort wPropertyModule, Func<T_CLASS, CPropertyBasicTypeModule<T_TYPE>> cbGetter)
+        {
+            m_wPropertyModule = wPropertyModule;
+            m_cbGetter = cbGetter;
+        }
+
         public ushort Module
         {
             get => m_wPropertyModule;
@@ -34,7 +40,7 @@ namespace RENVOTIX
                     oBasicModule.Value = oData;
             };
 
-            return new CBasicModuleDeserializerInfo<T_CLASS, T_TYPE>(cba);
+            return new CBasicModuleDeserializerInfo<T_CLASS, T_TYPE>(m_wPropertyModule, oEntity, cba);
         }
     }
 
@@ -44,6 +50,12 @@ namespace RENVOTIX
     {
         public readonly ushort m_wPropertyModule;
         public readonly Func<T_CLASS, CPropertyDictionaryModule<TKey, TValue>> m_cbGetter;
+
+        public CDictionaryModuleDeserializerCreator(ushort wPropertyModule, Func<T_CLASS, CPropertyDictionaryModule<TKey, TValue>> cbGetter)
+        {
+            m_wPropertyModule = wPropertyModule;
+            m_cbGetter = cbGetter;
+        }
 		
         public ushort Module
         {
@@ -64,7 +76,7 @@ namespace RENVOTIX
                         oDictionaryModule.Add(oData.Key, oData.Value);
                 };
 
-            return new CDictionaryModuleDeserializerInfo<T_CLASS, TKey, TValue>(cba);
+            return new CDictionaryModuleDeserializerInfo<T_CLASS, TKey, TValue>(m_wPropertyModule, oEntity, cba);
         }
     }
 
@@ -74,6 +86,12 @@ namespace RENVOTIX
     {
         public readonly ushort m_wPropertyModule;
         public readonly Func<T_CLASS, CPropertyDKDictionaryModule<TKey, TSubKey, TValue>> m_cbGetter;
+
+        public CDKDictionaryModuleDeserializerCreator(ushort wPropertyModule, Func<T_CLASS, CPropertyDKDictionaryModule<TKey, TSubKey, TValue>> cbGetter)
+        {
+            m_wPropertyModule = wPropertyModule;
+            m_cbGetter = cbGetter;
+        }
 
         public ushort Module
         {
@@ -93,7 +111,7 @@ namespace RENVOTIX
                     oDKDictionaryModule.Add(oData.Key.Key, oData.Key.Value, oData.Value);
             };
 
-            return new CDKDictionaryModuleDeserializerInfo<T_CLASS, TKey, TSubKey, TValue>(cba);
+            return new CDKDictionaryModuleDeserializerInfo<T_CLASS, TKey, TSubKey, TValue>(m_wPropertyModule, oEntity, cba);
         }
     }
 
@@ -103,6 +121,12 @@ namespace RENVOTIX
     {
         public readonly ushort m_wPropertyModule;
         public readonly Func<T_CLASS, CPropertyHashSetModule<T>> m_cbGetter;
+
+        public CHashSetModuleDeserializerCreator(ushort wPropertyModule, Func<T_CLASS, CPropertyHashSetModule<T>> cbGetter)
+        {
+            m_wPropertyModule = wPropertyModule;
+            m_cbGetter = cbGetter;
+        }
 
         public ushort Module
         {
@@ -122,7 +146,7 @@ namespace RENVOTIX
                     oHashSetModule.Add(oData);
             };
 
-            return new CHashSetModuleDeserializerInfo<T_CLASS, T>(cba);
+            return new CHashSetModuleDeserializerInfo<T_CLASS, T>(m_wPropertyModule, oEntity, cba);
         }
     }
 
@@ -132,6 +156,12 @@ namespace RENVOTIX
     {
         public readonly ushort m_wPropertyModule;
         public readonly Func<T_CLASS, CPropertyListModule<T>> m_cbGetter;
+
+        public CListModuleDeserializerCreator(ushort wPropertyModule, Func<T_CLASS, CPropertyListModule<T>> cbGetter)
+        {
+            m_wPropertyModule = wPropertyModule;
+            m_cbGetter = cbGetter;
+        }
 
         public ushort Module
         {
@@ -151,7 +181,7 @@ namespace RENVOTIX
                     oListModule.Add(oData);
             };
 
-            return new CListModuleDeserializerInfo<T_CLASS, T>(cba);
+            return new CListModuleDeserializerInfo<T_CLASS, T>(m_wPropertyModule, oEntity, cba);
         }
     }
 
@@ -161,6 +191,12 @@ namespace RENVOTIX
     {
         public readonly ushort m_wPropertyModule;
         public readonly Func<T_CLASS, CPropertyLinkedListModule<T>> m_cbGetter;
+
+        public CLinkedListModuleDeserializerCreator(ushort wPropertyModule, Func<T_CLASS, CPropertyLinkedListModule<T>> cbGetter)
+        {
+            m_wPropertyModule = wPropertyModule;
+            m_cbGetter = cbGetter;
+        }
 
         public ushort Module
         {
@@ -180,7 +216,7 @@ namespace RENVOTIX
                         oLinkedListModule.AddLast(oData);
                 };
 
-            return new CLinkedListModuleDeserializerInfo<T_CLASS, T>(cba);
+            return new CLinkedListModuleDeserializerInfo<T_CLASS, T>(m_wPropertyModule, oEntity, cba);
         }
     }
 
@@ -192,6 +228,12 @@ namespace RENVOTIX
         public readonly ushort m_wPropertyModule;
         public readonly Func<T_CLASS, T_TYPE> m_cbGetter;
 
+        public CDataModuleDeserializerCreator(ushort wPropertyModule, Func<T_CLASS, T_TYPE> cbGetter)
+        {
+            m_wPropertyModule = wPropertyModule;
+            m_cbGetter = cbGetter;
+        }
+
         public ushort Module
         {
 			get => m_wPropertyModule;
@@ -199,7 +241,7 @@ namespace RENVOTIX
 
         public IPropertyModuleDeserializer Create(CPropertyEntity<T_CLASS> oEntity)
         {
-            return new CDataModuleDeserializerInfo<T_CLASS, T_TYPE>(
+            return new CDataModuleDeserializerInfo<T_CLASS, T_TYPE>(m_wPropertyModule, oEntity,
                 (o, i) =>
                 {
                     Debug.Assert(oEntity.TryGetValue(o, out var oPropertyModule) == true);

@@ -43,9 +43,10 @@ namespace Property.Tests
             oEntity.Object.Grid.Add(1, 2, "x");
             CPropertySerializer<CHero> oSerializer = new CPropertySerializer<CHero>(oEntity, BRIEF);
 
-            Assert.Equal(new ushort[] { 10, 11, 12, 13, 14, 15, 16 }, oSerializer.ModuleSerializers.Keys);
+            Assert.Equal(new ushort[] { 10, 11, 12, 13, 14, 15, 16, 17, 18, 19 }, oSerializer.ModuleSerializers.Keys);
             Assert.Equal(new[] { EPropertyFieldType.Int32, EPropertyFieldType.Dictionary, EPropertyFieldType.DoubleKeyDictionary,
-                EPropertyFieldType.List, EPropertyFieldType.List, EPropertyFieldType.HashSet, EPropertyFieldType.Object },
+                EPropertyFieldType.List, EPropertyFieldType.List, EPropertyFieldType.HashSet, EPropertyFieldType.Object,
+                EPropertyFieldType.Dictionary, EPropertyFieldType.DoubleKeyDictionary, EPropertyFieldType.List },
                 oSerializer.ModuleSerializers.Values.Select(o => o.Type));
             Assert.Same(oEntity.Object.Stats, oSerializer.ModuleSerializers[16].Module);
             Assert.Equal((ushort)16, oEntity.Object.Stats.ID);
@@ -53,7 +54,7 @@ namespace Property.Tests
 
             COctStream os = new COctStream();
             oSerializer.MarshalAllModules(os);
-            Assert.Equal(Records(oSerializer, 10, 11, 12, 13, 14, 15, 16), Bytes(os));
+            Assert.Equal(Records(oSerializer, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19), Bytes(os));
         }
 
         [Fact]

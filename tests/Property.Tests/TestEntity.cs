@@ -37,6 +37,27 @@ namespace Property.Tests
     }
 
     /// <summary>
+    /// A value that writes itself.
+    /// </summary>
+    public class CItem : COctData
+    {
+        public int Id;
+        public string Name;
+
+        public override void MarshalAllFields(COctStream os)
+        {
+            os.i32(Id);
+            os.s(Name);
+        }
+
+        public override void Unmarshal(COctStream os)
+        {
+            Id = os.i32();
+            os.s(out Name);
+        }
+    }
+
+    /// <summary>
     /// An entity with one module of each kind.
     /// </summary>
     public class CHero : CPropertyObjectModule
@@ -48,6 +69,9 @@ namespace Property.Tests
         [CPropertyID(14)] public CPropertyLinkedListModule<string> Log = new CPropertyLinkedListModule<string>(1);
         [CPropertyID(15)] public CPropertyHashSetModule<int> Flags = new CPropertyHashSetModule<int>(1);
         [CPropertyID(16)] public CStats Stats = new CStats();
+        [CPropertyID(17)] public CPropertyDictionaryModule<int, CItem> Gear = new CPropertyDictionaryModule<int, CItem>(1);
+        [CPropertyID(18)] public CPropertyDKDictionaryModule<int, int, CItem> Slots = new CPropertyDKDictionaryModule<int, int, CItem>(1);
+        [CPropertyID(19)] public CPropertyListModule<CItem> Bag = new CPropertyListModule<CItem>(1);
         public CPropertyBasicTypeModule<int> Unlisted = new CPropertyBasicTypeModule<int>(1);
     }
 }

@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+
+namespace RENVOTIX
+{
+    /// <summary>
+    /// Reads a dictionary module's count and entries and hands the entries to its creator's
+    /// callback.
+    /// </summary>
+    internal class CDictionaryModuleDeserializerInfo<T_CLASS, TKey, TValue> : IPropertyModuleDeserializer
+        where T_CLASS : CPropertyModule, new()
+    {
+        private readonly CPropertyEntity<T_CLASS> m_oEntity;
+        private readonly Action<T_CLASS, CDictionaryModuleDeserializerInfo<T_CLASS, TKey, TValue>> m_cbOnUnmarshal;
+
+        public ushort Module { get; }
+
+        public EPropertyFieldType Type => EPropertyFieldType.Dictionary;
+
+        public List<KeyValuePair<TKey, TValue>> List { get; private set; }
+
+        public CDictionaryModuleDeserializerInfo(ushort wModule, CPropertyEntity<T_CLASS> oEntity, Action<T_CLASS, CDictionaryModuleDeserializerInfo<T_CLASS, TKey, TValue>> cbOnUnmarshal)
+        {
+            Module = wModule;
+            m_oEntity = oEntity;
+            m_cbOnUnmarshal = cbOnUnmarshal;
+        }
+
+        public void Unmarshal(COctStream os, byte btSerializerTag)
+        {
+            CPropertyDictionaryModule<TKey, TValue> oRead = new CPropertyDictionaryModule<TKey, TValue>();
+            oRead.Unmarshal(os);
+            List = new List<KeyValuePair<TKey, TValue>>(oRead);
+            m_cbOnUnmarshal(m_oEntity.Object, this);
+        }
+    }
+}
