@@ -15,6 +15,17 @@ namespace Property.Tests
             public readonly int Fixed = 5;
         }
 
+        public class CWritesItself : IPropertySerializerOctData
+        {
+            public int Value;
+
+            public void MarshalTo(COctStream os, byte btPropertyTag) { os.i32(Value * 2); }
+            public void UnmarshalFrom(COctStream os, byte btPropertyTag) { Value = os.i32() / 2; }
+            public void MarshalAllFields(COctStream os) { MarshalTo(os, 0); }
+            public void Unmarshal(COctStream os) { UnmarshalFrom(os, 0); }
+            public object Clone() { return new CWritesItself { Value = Value }; }
+        }
+
         private static T RoundTrip<T>(T value)
         {
             COctStream os = new COctStream();
@@ -66,6 +77,19 @@ namespace Property.Tests
             Assert.Equal(new HashSet<string> { "a", "b" }, RoundTrip(new HashSet<string> { "a", "b" }));
             Dictionary<int, EColor> oDictionary = new Dictionary<int, EColor> { { 1, EColor.Blue }, { 2, EColor.Red } };
             Assert.Equal(oDictionary, RoundTrip(oDictionary));
+        }
+
+        [Fact]
+        public void SerializerOctDataWritesItself()
+        {
+            COctStream os = new COctStream();
+            os.Write(new CWritesItself { Value = 21 });
+            Assert.Equal(42, os.i32());
+
+            os.Write(new CWritesItself { Value = 5 });
+            CWritesItself oRead = null;
+            os.Read(ref oRead);
+            Assert.Equal(5, oRead.Value);
         }
 
         [Fact]
