@@ -62,13 +62,13 @@ namespace RENVOTIX
         }
 
         /// <summary>
-        /// Writes an item as the module serializers do: IOctData writes itself, anything else goes
-        /// through its marshal.
+        /// Writes an item as the module serializers do, and as _ReadItem reads it: when T is
+        /// IOctData the item writes itself, otherwise it goes through its marshal.
         /// </summary>
         protected static void _WriteItem<T>(COctStream os, T oItem)
         {
-            if (oItem is IOctData oData)
-                oData.MarshalAllFields(os);
+            if (typeof(IOctData).IsAssignableFrom(typeof(T)))
+                ((IOctData)oItem).MarshalAllFields(os);
             else
                 os.Write(oItem);
         }
