@@ -28,13 +28,15 @@ namespace RENVOTIX
 
         public void UnmarshalFrom(COctStream os, byte btPropertyType, T_CLASS oObject)
         {
-            // Logs an error and reads nothing. Any bytes for this field stay in the stream, and
-            // later reads are misaligned.
+            // Logs an error and leaves the field unset. The value is still read and dropped, so
+            // later reads stay aligned.
             Log<T_CLASS>.Error("This property '{0}'({1}) is readonly.", new object[]
             {
                 EProperty2String.Get(btPropertyType),
                 btPropertyType
             });
+            T_TYPE fieldValue = default;
+            CPropertySerializerOctMarshalManager.GetMarshal<T_TYPE>().Unmarshal(os, btPropertyType, ref fieldValue);
         }
     }
 }

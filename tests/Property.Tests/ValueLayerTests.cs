@@ -10,9 +10,9 @@ namespace Property.Tests
 
         public class CPlain
         {
+            public int Fixed { get; internal set; } = 5;
             public int Level { get; set; }
             public string Name;
-            public readonly int Fixed = 5;
         }
 
         public class CWritesItself : IPropertySerializerOctData
@@ -96,16 +96,15 @@ namespace Property.Tests
         public void ObjectIsWrittenMemberByMemberAndGetOnlyMemberIsLeft()
         {
             COctStream os = new COctStream();
-            os.Write(new CPlain { Level = 9, Name = "n" });
+            os.Write(new CPlain { Fixed = 8, Level = 9, Name = "n" });
 
             CPlain oRead = null;
             os.Read(ref oRead);
 
+            // The get-only member comes first: its bytes are read and dropped, not taken.
+            Assert.Equal(5, oRead.Fixed);
             Assert.Equal(9, oRead.Level);
             Assert.Equal("n", oRead.Name);
-            // The get-only member was written but is not read back: its four bytes stay unread.
-            Assert.Equal(5, oRead.Fixed);
-            Assert.Equal(5, os.i32());
             Assert.True(os.IsEnd);
         }
 
