@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace RENVOTIX
 {
     /// <summary>
-    /// Reads a two-key dictionary module's nested table stream (its id, count and entries) and hands
-    /// the entries to its creator's callback.
+    /// Reads a two-key dictionary module's nested table stream (its id, clear, removed pairs, count
+    /// and entries) and hands them to its creator's callback.
     /// </summary>
     internal class CDKDictionaryModuleDeserializerInfo<T_CLASS, TKey, TSubKey, TValue> : IPropertyModuleDeserializer
         where T_CLASS : CPropertyModule, new()
@@ -18,6 +18,10 @@ namespace RENVOTIX
         public EPropertyFieldType Type => EPropertyFieldType.DoubleKeyDictionary;
 
         public Dictionary<KeyValuePair<TKey, TSubKey>, TValue> Dictionary { get; private set; }
+
+        public bool Cleared { get; private set; }
+
+        public List<KeyValuePair<TKey, TSubKey>> Removed { get; private set; }
 
         public CDKDictionaryModuleDeserializerInfo(ushort wModule, CPropertyEntity<T_CLASS> oEntity, Action<T_CLASS, CDKDictionaryModuleDeserializerInfo<T_CLASS, TKey, TSubKey, TValue>> cbOnUnmarshal)
         {
@@ -37,6 +41,12 @@ namespace RENVOTIX
 
             CPropertyDKDictionaryModule<TKey, TSubKey, TValue> oRead = new CPropertyDKDictionaryModule<TKey, TSubKey, TValue>();
             oTable.u16();
+            bool bCleared = false;
+            List<KeyValuePair<TKey, TSubKey>> oRemoved = null;
+            oTable.Read(ref bCleared);
+            oTable.Read(ref oRemoved);
+            Cleared = bCleared;
+            Removed = oRemoved;
             oRead.Unmarshal(oTable);
             Dictionary = oRead.Dictionary;
             m_cbOnUnmarshal(m_oEntity.Object, this);

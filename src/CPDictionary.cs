@@ -60,9 +60,7 @@ namespace RENVOTIX
 
 		static CPDictionary()
 		{
-			// IsSubclassOf only matches subclasses of CPropertyModule, so TValue equal to
-			// CPropertyModule itself is not treated as a module.
-			m_bIsPropertyModule = typeof(TValue).IsSubclassOf(typeof(CPropertyModule));
+			m_bIsPropertyModule = typeof(CPropertyModule).IsAssignableFrom(typeof(TValue));
 		}
 
 		public CPDictionary()

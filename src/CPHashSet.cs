@@ -30,7 +30,7 @@ namespace RENVOTIX
 
 		static CPHashSet()
 		{
-			m_bIsPropertyModule = typeof(T).IsSubclassOf(typeof(CPropertyModule));
+			m_bIsPropertyModule = typeof(CPropertyModule).IsAssignableFrom(typeof(T));
 		}
 
 		public CPHashSet()
@@ -97,12 +97,13 @@ namespace RENVOTIX
 			return m_oItems.GetEnumerator();
 		}
 		/// <summary>
-		/// The removed items are not tracked, so an empty record buffer is sent as the change.
+		/// A delete record is made for each item that other does not hold.
 		/// </summary>
 		public void IntersectWith(IEnumerable<T> other)
 		{
+			HashSet<T> oBefore = new HashSet<T>(m_oItems);
 			m_oItems.IntersectWith(other);
-			_OnItemChanged(new Text(MELREDEX.MAX_BUFFER_LENGTH));
+			_OnItemChanged(_Records(oBefore));
 		}
 		public bool IsProperSubsetOf(IEnumerable<T> other)
 		{
@@ -139,8 +140,9 @@ namespace RENVOTIX
 		}
 		public void SymmetricExceptWith(IEnumerable<T> other)
 		{
+			HashSet<T> oBefore = new HashSet<T>(m_oItems);
 			m_oItems.SymmetricExceptWith(other);
-			_OnItemChanged(new Text(MELREDEX.MAX_BUFFER_LENGTH));
+			_OnItemChanged(_Records(oBefore));
 		}
 		/// <summary>
 		/// Add records are made for every item in other, including items already present.
@@ -173,9 +175,32 @@ namespace RENVOTIX
 		{
 			_SetModified(oModule, btTag);
 		}
+		/// <summary>
+		/// Delete records for the items of oBefore that the set no longer holds, then add records
+		/// for the items it holds that oBefore did not.
+		/// </summary>
+		private string _Records(HashSet<T> oBefore)
+		{
+			Text szRecords = new Text(MELREDEX.MAX_BUFFER_LENGTH);
+			foreach (T value in oBefore)
+			{
+				if (!m_oItems.Contains(value))
+				{
+					MELREDEX.DELETE_1(value.GetHashCode(), szRecords);
+				}
+			}
+			foreach (T value in m_oItems)
+			{
+				if (!oBefore.Contains(value))
+				{
+					MELREDEX.ADD_1(value.GetHashCode(), szRecords);
+				}
+			}
+			return szRecords.ToString();
+		}
 
 		/// <summary>
-		/// Uses += to hook each module, so repeated calls stack delegates on the same module.
+		/// Sets each module's OnModified, so a repeated call replaces the hook it made before.
 		/// </summary>
 		protected override void _SetChangedDelegate(CPropertyObjectModule oParent, DOnPropertyModuleChanged cbOnChanged)
 		{
@@ -184,7 +209,7 @@ namespace RENVOTIX
 				foreach (T oItem in m_oItems)
 				{
 					CPropertyModule oModule = oItem as CPropertyModule;
-					oModule.OnModified += delegate(CPropertyModule oChangedModule, byte btTag)
+					oModule.OnModified = delegate(CPropertyModule oChangedModule, byte btTag)
 					{
 						_OnItemChanged(oChangedModule, (byte)(btTag | MELREDEX.MemberTag(oItem.GetHashCode())));
 					};

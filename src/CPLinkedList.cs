@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace RENVOTIX
 {
@@ -44,7 +45,7 @@ namespace RENVOTIX
 
 		static CPLinkedList()
 		{
-			m_bIsPropertyModule = typeof(T).IsSubclassOf(typeof(CPropertyModule));
+			m_bIsPropertyModule = typeof(CPropertyModule).IsAssignableFrom(typeof(T));
 		}
 
 		public CPLinkedList()
@@ -214,9 +215,8 @@ namespace RENVOTIX
 					CPropertyModule oModule = oItem as CPropertyModule;
 					oModule.OnModified = delegate (CPropertyModule oChangedModule, byte btTag)
 					{
-						// The tag uses the list length at the time the module changes, not the
-						// module's own position.
-						_OnItemChanged(oChangedModule, (byte)(btTag | MELREDEX.MemberTag(m_oItems.Count - 1)));
+						// The tag carries the module's own position at the time it changes.
+						_OnItemChanged(oChangedModule, (byte)(btTag | MELREDEX.MemberTag(m_oItems.TakeWhile(o => !ReferenceEquals(o, oItem)).Count())));
 					};
 				}
 			}

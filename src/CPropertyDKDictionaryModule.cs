@@ -35,6 +35,21 @@ namespace RENVOTIX
             OnObjectChanged?.Invoke(key, subKey, bExists ? EPropertyDKDictionaryEvent.Modify : EPropertyDKDictionaryEvent.Add, oPrev, PropertyTag);
         }
 
+        public bool Remove(TKey key, TSubKey subKey)
+        {
+            if (!Dictionary.Remove(new KeyValuePair<TKey, TSubKey>(key, subKey), out TValue oPrev))
+                return false;
+
+            OnObjectChanged?.Invoke(key, subKey, EPropertyDKDictionaryEvent.Remove, oPrev, PropertyTag);
+            return true;
+        }
+
+        public void Clear()
+        {
+            Dictionary.Clear();
+            OnObjectChanged?.Invoke(default(TKey), default(TSubKey), EPropertyDKDictionaryEvent.Clear, default(TValue), PropertyTag);
+        }
+
         /// <summary>
         /// Copies the entries that hold a value and pass the filter (every one, when it is null);
         /// true when none was left out.

@@ -15,6 +15,8 @@ namespace RENVOTIX
 
         private Dictionary<T, bool> m_oChangedKeys = null;
 
+        private bool m_bCleared = false;
+
         public ushort ModuleID { get; }
 
         public EPropertyFieldType Type => EPropertyFieldType.HashSet;
@@ -44,8 +46,10 @@ namespace RENVOTIX
 
             if (events == EPropertySetEvent.Clear)
             {
-                // A clear drops every pending key change rather than recording one entry per key.
+                // A clear drops every pending key change rather than recording one entry per key, and
+                // is sent as the whole set.
                 m_oChangedKeys.Clear();
+                m_bCleared = true;
                 return;
             }
 
@@ -97,9 +101,9 @@ namespace RENVOTIX
         // Marshal changed items
         public void MarshalChangedFields(COctStream os, byte btSerializerTag)
         {
-            // Nothing is written when the module has events enabled or no key changed, so the
-            // reader sees no entry for this module.
-            if (m_oData.WithEvents || m_oChangedKeys.Count <= 0)
+            // Nothing is written when the module has events enabled or neither a key changed nor the
+            // set was cleared, so the reader sees no entry for this module.
+            if (m_oData.WithEvents || (m_oChangedKeys.Count <= 0 && !m_bCleared))
             {
                 return;
             }
@@ -141,9 +145,10 @@ namespace RENVOTIX
         public void ResetChangedFields()
         {
             m_oChangedKeys.Clear();
+            m_bCleared = false;
         }
 
         // Does there have anything data changed
-        public bool IsAnyFieldChanged() => m_oData.WithEvents ? false : m_oChangedKeys.Count > 0;
+        public bool IsAnyFieldChanged() => m_oData.WithEvents ? false : m_bCleared || m_oChangedKeys.Count > 0;
     }
 }

@@ -199,8 +199,7 @@ namespace RENVOTIX
         }
 
         /// <summary>
-        /// Hash uses only the ID while Equals between serializers compares values, so equal objects
-        /// may hash differently.
+        /// Hash and Equals both go by the module's ID.
         /// </summary>
         public override int GetHashCode()
         {
@@ -209,7 +208,7 @@ namespace RENVOTIX
         public override bool Equals(object obj)
         {
             if (obj is CPropertyBasicModuleSerializer<T> po)
-                return EqualityComparer<T>.Default.Equals(m_oData.Value, po.m_oData.Value);
+                return m_oData.ID.Equals(po.m_oData.ID);
 
             // Comparing to a bare module matches by ID, not by value.
             if (obj is CPropertyModule po1)
@@ -225,7 +224,8 @@ namespace RENVOTIX
     }
 
     /// <summary>
-    /// Sends a dictionary; m_oChangedKeys records keys added or changed since the last reset.
+    /// Sends a dictionary; m_oChangedKeys records keys added or changed (true) or removed (false)
+    /// since the last reset, and m_bCleared a clear.
     /// </summary>
     internal class CPropertyDictionaryModuleSerializer<TKey, TValue>
         : IPropertyModuleSerializer, IDisposable
@@ -234,6 +234,7 @@ namespace RENVOTIX
 
         private CPropertyDictionaryModule<TKey, TValue> m_oData;
         private Dictionary<TKey, bool> m_oChangedKeys;
+        private bool m_bCleared;
 
         public ushort ModuleID
         {
@@ -292,18 +293,18 @@ namespace RENVOTIX
                     ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DictionaryTableItemValueAdded, key, default(TValue), btTag);
                     break;
 
-                // The notification goes out before the key is dropped, and a removed key is then
-                // never sent as a change.
+                // The notification goes out before the key is marked removed; it is sent in the
+                // removed keys.
                 case EPropertyDictionaryEvent.Remove:
                     ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DictionaryTableItemValueRemoved, key, prevItemValue, btTag);
-                    m_oChangedKeys.Remove(key);
+                    m_oChangedKeys[key] = false;
                     break;
 
-                // Clearing drops every pending change; the cleared table is not announced through
-                // MarshalChangedFields.
+                // Clearing drops every pending change; the clear itself is sent.
                 case EPropertyDictionaryEvent.Clear:
                     ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DictionaryTableValueCleared, key, prevItemValue, btTag);
                     m_oChangedKeys.Clear();
+                    m_bCleared = true;
                     break;
             }
         }
@@ -315,10 +316,21 @@ namespace RENVOTIX
             m_oData = null;
         }
 
+        /// <summary>
+        /// Writes whether the table was cleared, then the keys removed, since the last reset; the
+        /// reader applies both before the entries that follow.
+        /// </summary>
+        private void _MarshalRemovedKeys(COctStream os)
+        {
+            os.WriteValue(m_bCleared);
+            os.WriteValue(m_oChangedKeys.Where(o => o.Value == false).Select(o => o.Key).ToList());
+        }
+
         public void MarshalAllFields(COctStream os, byte btSerializerTag)
         {
             os.WriteValue(btSerializerTag);
             os.WriteValue(ModuleID);
+            _MarshalRemovedKeys(os);
 
             if (m_bIsValueSerializerOctData == true)
                 os.WriteValue((IOctData)m_oData);
@@ -327,23 +339,25 @@ namespace RENVOTIX
         }
 
         /// <summary>
-        /// Layout: tag, ID, count, then key and value for each changed key still in the table.
+        /// Layout: tag, ID, the clear and the removed keys, count, then key and value for each
+        /// changed key still in the table.
         /// </summary>
         public void MarshalChangedFields(COctStream os, byte btSerializerTag)
         {
             os.WriteValue(btSerializerTag);
             os.WriteValue(ModuleID);
+            _MarshalRemovedKeys(os);
 
-            // An empty table writes count 0 even if keys are still marked dirty.
+            // An empty table writes count 0.
             if (m_oData.Count == 0)
             {
                 os.WriteValue(0);
                 return;
             }
 
-            // The count comes from the dirty set while the loop writes only keys still present, so
-            // the two must stay in step or the reader drifts.
-            os.WriteValue(m_oChangedKeys.Count);
+            // The count comes from the keys marked changed while the loop writes only keys still
+            // present, so the two must stay in step or the reader drifts.
+            os.WriteValue(m_oChangedKeys.Count(o => o.Value));
 
             foreach (var oItem in m_oData)
             {
@@ -365,11 +379,12 @@ namespace RENVOTIX
         public void ResetChangedFields()
         {
             m_oChangedKeys.Clear();
+            m_bCleared = false;
         }
 
         public bool IsAnyFieldChanged()
         {
-            return m_oChangedKeys.Count > 0;
+            return m_bCleared || m_oChangedKeys.Count > 0;
         }
     }
 
@@ -383,6 +398,7 @@ namespace RENVOTIX
 
         private CPropertyDKDictionaryModule<TKey, TSubKey, TValue> m_oData;
         private Dictionary<KeyValuePair<TKey, TSubKey>, bool> m_oChangedKeys;
+        private bool m_bCleared;
 
         public ushort ModuleID
         {
@@ -444,14 +460,16 @@ namespace RENVOTIX
                 case EPropertyDKDictionaryEvent.Remove:
                     ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DoubleDictionaryTableItemValueRemoved, key, subKey, prevItemValue, btTag);
 
-                    m_oChangedKeys.Remove(new KeyValuePair<TKey, TSubKey>(key, subKey));
+                    m_oChangedKeys[new KeyValuePair<TKey, TSubKey>(key, subKey)] = false;
                     break;
 
-                // Announced with the single-key cleared event; every pending change is dropped.
+                // Announced with the single-key cleared event; every pending change is dropped and
+                // the clear itself is sent.
                 case EPropertyDKDictionaryEvent.Clear:
                     ((CPropertyModule)m_oData.DomainObject).OnChange(m_oData.ID, EPropertyEvent.EP_DictionaryTableValueCleared, key, subKey, prevItemValue, btTag);
 
                     m_oChangedKeys.Clear();
+                    m_bCleared = true;
                     break;
             }
         }
@@ -461,6 +479,16 @@ namespace RENVOTIX
             m_oData.OnObjectChanged -= _OnItemChanged;
             m_oData.Dispose();
             m_oData = null;
+        }
+
+        /// <summary>
+        /// Writes whether the table was cleared, then the pairs removed, since the last reset; the
+        /// reader applies both before the entries that follow.
+        /// </summary>
+        private void _MarshalRemovedKeys(COctStream os)
+        {
+            os.WriteValue(m_bCleared);
+            os.WriteValue(m_oChangedKeys.Where(o => o.Value == false).Select(o => o.Key).ToList());
         }
 
         public void MarshalAllFields(COctStream os, byte btSerializerTag)
@@ -475,6 +503,7 @@ namespace RENVOTIX
                     os.WriteValueEx<COctStream>(os =>
                         {
                             os.WriteValue(ModuleID);
+                            _MarshalRemovedKeys(os);
 
                             if (m_bIsValueSerializerOctData == true)
                             {
@@ -495,6 +524,7 @@ namespace RENVOTIX
                     os.WriteValueEx(os =>
                         {
                             os.WriteValue(ModuleID);
+                            _MarshalRemovedKeys(os);
 
                             if (m_bIsValueSerializerOctData == true)
                             {
@@ -524,18 +554,19 @@ namespace RENVOTIX
                     os.WriteValueEx(os =>
                         {
                             os.WriteValue(ModuleID);
+                            _MarshalRemovedKeys(os);
 
                             // The return leaves only the nested-stream writer, which still closes
-                            // with ID and a zero count.
+                            // with ID, the removals and a zero count.
                             if (m_oData.Count == 0)
                             {
                                 os.WriteValue(0);
                                 return;
                             }
 
-                            // The count is taken from the dirty set but only pairs still in the
-                            // table are written, so both must match.
-                            os.WriteValue(m_oChangedKeys.Count);
+                            // The count is taken from the pairs marked changed but only pairs still
+                            // in the table are written, so both must match.
+                            os.WriteValue(m_oChangedKeys.Count(o => o.Value));
 
                             foreach (var oItem in m_oData.Dictionary)
                             {
@@ -558,11 +589,12 @@ namespace RENVOTIX
         public void ResetChangedFields()
         {
             m_oChangedKeys.Clear();
+            m_bCleared = false;
         }
 
         public bool IsAnyFieldChanged()
         {
-            return m_oChangedKeys.Count > 0;
+            return m_bCleared || m_oChangedKeys.Count > 0;
         }
     }
 }

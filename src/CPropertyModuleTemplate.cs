@@ -70,6 +70,12 @@ namespace RENVOTIX
 
                     var oDictionaryModule = m_cbGetter(o);
 
+                    // A clear and the removed keys are applied before the entries are added.
+                    if (i.Cleared)
+                        oDictionaryModule.Clear();
+                    foreach (var oKey in i.Removed)
+                        oDictionaryModule.Remove(oKey);
+
                     // Add is used, so whether a key already present is overwritten or rejected
                     // depends on the module's Add.
                     foreach (var oData in i.List)
@@ -105,6 +111,12 @@ namespace RENVOTIX
 				Debug.Assert(oEntity.TryGetValue(o, out var oPropertyModule) == true);
 
                 var oDKDictionaryModule = m_cbGetter(o);
+
+                // A clear and the removed pairs are applied before the entries are added.
+                if (i.Cleared)
+                    oDKDictionaryModule.Clear();
+                foreach (var oKey in i.Removed)
+                    oDKDictionaryModule.Remove(oKey.Key, oKey.Value);
 
                 // Each entry's key is a (key, sub-key) pair, split back into the two keys for Add.
                 foreach (var oData in i.Dictionary)

@@ -71,6 +71,12 @@ namespace Property.Tests
 
             Assert.Equal(new object[] { "+1;", "+2;+3;", "-2;", "-3;", "-1;" }, oSet.Records);
             AssertAllFromOwner(5, 2);
+
+            // Intersecting and the symmetric difference record what they removed and added.
+            CPHashSet<int> oOps = new CPHashSet<int> { 1, 2 };
+            oOps.IntersectWith(new[] { 2, 3 });
+            oOps.SymmetricExceptWith(new[] { 2, 3 });
+            Assert.Equal(new object[] { "+1;", "+2;", "-1;", "-2;+3;" }, oOps.Records);
         }
 
         [Fact]
@@ -96,7 +102,7 @@ namespace Property.Tests
         public void ChangeInsideAHeldModuleCarriesTheMemberTag()
         {
             CPropertyObjectModule oHeld = new CPropertyObjectModule(1);
-            CPDictionary<int, CPropertyObjectModule> oDictionary = new CPDictionary<int, CPropertyObjectModule>(3) { { 2, oHeld } };
+            CPDictionary<int, CPropertyModule> oDictionary = new CPDictionary<int, CPropertyModule>(3) { { 2, oHeld } };
             oDictionary.SetChangedDelegate(m_oOwner, _OnChanged);
             m_oCalls.Clear();
 
@@ -114,6 +120,22 @@ namespace Property.Tests
 
             oDKDictionary.Remove(4);
             Assert.Null(oPaired.OnModified);
+
+            // A set of the module base type hooks its modules too.
+            CPropertyModule oInSet = new CPropertyObjectModule(1);
+            CPHashSet<CPropertyModule> oSet = new CPHashSet<CPropertyModule>(3) { oInSet };
+            oSet.SetChangedDelegate(m_oOwner, _OnChanged);
+            m_oCalls.Clear();
+            oInSet.OnModified(oInSet, 1);
+            Assert.Equal((oInSet, (byte)(1 | MELREDEX.MemberTag(oInSet.GetHashCode()))), m_oCalls.Single());
+
+            // A module in a linked list is tagged with its own position.
+            CPropertyModule oFirst = new CPropertyObjectModule(1);
+            CPLinkedList<CPropertyModule> oList = new CPLinkedList<CPropertyModule>(3) { oFirst, new CPropertyObjectModule(1) };
+            oList.SetChangedDelegate(m_oOwner, _OnChanged);
+            m_oCalls.Clear();
+            oFirst.OnModified(oFirst, 1);
+            Assert.Equal((oFirst, (byte)(1 | MELREDEX.MemberTag(0))), m_oCalls.Single());
         }
 
         [Fact]

@@ -71,6 +71,8 @@ namespace Property.Tests
             oSource.Object.Items.Add("sword", 3);
             oSource.Object.Items.Add("bow", 4);
             oSource.Object.Grid.Add(1, 2, "rock");
+            oSource.Object.Grid.Remove(3, 4);
+            oSource.Object.Items.Remove("shield");
             oSource.Object.Stats.Hp.Value = 60;
             COctStream os = new COctStream();
             oSerializer.MarshalChangedModules(os);
@@ -78,7 +80,16 @@ namespace Property.Tests
 
             Assert.Equal(Contents(oSource.Object), Contents(oTarget.Object));
             Assert.Equal(3, oTarget.Object.Items.Dictionary["sword"]);
-            Assert.Equal(2, oTarget.Object.Items.Dictionary["shield"]);
+
+            // A cleared table is cleared on the other side too.
+            oSerializer.ResetChangedModules();
+            oSource.Object.Items.Clear();
+            oSource.Object.Grid.Clear();
+            oSource.Object.Grid.Add(5, 6, "lake");
+            os = new COctStream();
+            oSerializer.MarshalChangedModules(os);
+            oDeserializer.Unmarshal(os);
+            Assert.Equal(Contents(oSource.Object), Contents(oTarget.Object));
 
             oSerializer.ResetChangedModules();
             oTarget.Object.Level.Value = 1;

@@ -102,7 +102,7 @@ namespace Property.Tests
             oEntity.Object.Items.Add("new", 2);
             COctStream os = new COctStream();
             oSerializer.MarshalChangedModules(os);
-            Assert.Equal((PROPERTY, (ushort)11, 1, "new", 2), (os.u08(), os.u16(), os.i32(), Read<string>(os), Read<int>(os)));
+            Assert.Equal((PROPERTY, (ushort)11, false, 0, 1, "new", 2), (os.u08(), os.u16(), Read<bool>(os), os.i32(), os.i32(), Read<string>(os), Read<int>(os)));
             Assert.True(os.IsEnd);
 
             // A hash set is not sent again after a reset.
