@@ -103,7 +103,7 @@ namespace RENVOTIX
         {
             // Nothing is written when the module has events enabled or neither a key changed nor the
             // set was cleared, so the reader sees no entry for this module.
-            if (m_oData.WithEvents || (m_oChangedKeys.Count <= 0 && !m_bCleared))
+            if (!IsAnyFieldChanged())
             {
                 return;
             }
