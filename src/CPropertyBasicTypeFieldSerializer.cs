@@ -10,7 +10,7 @@ namespace RENVOTIX
         private CPropertyBasicTypeModule<T_TYPE> m_oData = null;
         private bool m_bChanged = false;
 
-        public event Action<ushort, byte> OnChagned;
+        public event Action<ushort, byte> OnChanged;
 
         public ushort PropertyID { get; }
 
@@ -28,7 +28,7 @@ namespace RENVOTIX
             m_bChanged = true;
             // Forwarding the property id lets a listener tell which field fired, though the data
             // serializer only sets a flag.
-            OnChagned?.Invoke(PropertyID, btTag);
+            OnChanged?.Invoke(PropertyID, btTag);
         }
 
         // Resource release

@@ -32,7 +32,7 @@ namespace RENVOTIX
             foreach (IPropertyDataField<T> item in PropertyMap)
             {
                 IPropertyDataFieldSerializer oObserver = item.CreateDataField(oData);
-                oObserver.OnChagned += this._OnChange;
+                oObserver.OnChanged += this._OnChange;
                 m_oObservers.Add(oObserver);
             }
         }
@@ -108,7 +108,7 @@ namespace RENVOTIX
         // Resource release
         public void Dispose()
         {
-            foreach (IPropertyDataFieldSerializer item in m_oObservers) item.OnChagned -= this._OnChange;
+            foreach (IPropertyDataFieldSerializer item in m_oObservers) item.OnChanged -= this._OnChange;
         }
 
         // Marshal all fields

@@ -45,7 +45,7 @@ namespace RENVOTIX
         /// The first argument is the field tag and the second the event byte, as the parameter
         /// comments mark.
         /// </summary>
-        event Action<UInt16/*btFieldTag*/, byte/*btEvent*/> OnChagned;
+        event Action<UInt16/*btFieldTag*/, byte/*btEvent*/> OnChanged;
 
 
         UInt16 PropertyID { get; }
