@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Text;
 
 namespace RENVOTIX
 {
@@ -309,7 +310,7 @@ namespace RENVOTIX
 		}
 		public override string ToString()
 		{
-			Text oText = new Text();
+			StringBuilder oText = new StringBuilder();
 			foreach (var oKeyValue in m_oItems)
 			{
 				foreach (var oSubKeyValue in oKeyValue.Value)

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 
 namespace RENVOTIX
 {
@@ -96,7 +97,7 @@ namespace RENVOTIX
 			{
 				// All deletes are gathered into one buffer, giving a single change notification
 				// for the whole clear.
-				Text szDelete = new Text(MELREDEX.MAX_BUFFER_LENGTH);
+				StringBuilder szDelete = new StringBuilder(MELREDEX.MAX_BUFFER_LENGTH);
 				foreach (TKey key in m_oItems.Keys)
 				{
 					MELREDEX.DELETE_1(key, szDelete);

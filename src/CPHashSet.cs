@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Text;
 
 namespace RENVOTIX
 {
@@ -54,7 +55,7 @@ namespace RENVOTIX
 		}
 		public void Clear()
 		{
-			Text szDelete = new Text(MELREDEX.MAX_BUFFER_LENGTH);
+			StringBuilder szDelete = new StringBuilder(MELREDEX.MAX_BUFFER_LENGTH);
 			foreach (T value in m_oItems)
 			{
 				MELREDEX.DELETE_1(value.GetHashCode(), szDelete);
@@ -85,7 +86,7 @@ namespace RENVOTIX
 		public void ExceptWith(IEnumerable<T> other)
 		{
 			m_oItems.ExceptWith(other);
-			Text szDelete = new Text(MELREDEX.MAX_BUFFER_LENGTH);
+			StringBuilder szDelete = new StringBuilder(MELREDEX.MAX_BUFFER_LENGTH);
 			foreach (T value in other)
 			{
 				MELREDEX.DELETE_1(value.GetHashCode(), szDelete);
@@ -150,7 +151,7 @@ namespace RENVOTIX
 		public void UnionWith(IEnumerable<T> other)
 		{
 			m_oItems.UnionWith(other);
-			Text szAdd = new Text(MELREDEX.MAX_BUFFER_LENGTH);
+			StringBuilder szAdd = new StringBuilder(MELREDEX.MAX_BUFFER_LENGTH);
 			foreach (T value in other)
 			{
 				MELREDEX.ADD_1(value.GetHashCode(), szAdd);
@@ -181,7 +182,7 @@ namespace RENVOTIX
 		/// </summary>
 		private string _Records(HashSet<T> oBefore)
 		{
-			Text szRecords = new Text(MELREDEX.MAX_BUFFER_LENGTH);
+			StringBuilder szRecords = new StringBuilder(MELREDEX.MAX_BUFFER_LENGTH);
 			foreach (T value in oBefore)
 			{
 				if (!m_oItems.Contains(value))

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 
 namespace RENVOTIX
 {
@@ -118,7 +119,7 @@ namespace RENVOTIX
 		public void Clear()
 		{
 			int nCount = m_oItems.Count;
-			Text szDelete = new Text(MELREDEX.MAX_BUFFER_LENGTH);
+			StringBuilder szDelete = new StringBuilder(MELREDEX.MAX_BUFFER_LENGTH);
 			for (int i = 0; i < nCount; ++i)
 			{
 				MELREDEX.DELETE_1(!m_bIsPropertyModule ? i : 0, szDelete);

@@ -1,3 +1,5 @@
+using System.Text;
+
 namespace RENVOTIX
 {
     /// <summary>
@@ -14,7 +16,7 @@ namespace RENVOTIX
             return "+" + key + ";";
         }
 
-        public static void ADD_1<T>(T key, Text szRecords)
+        public static void ADD_1<T>(T key, StringBuilder szRecords)
         {
             szRecords.Append(ADD_1(key));
         }
@@ -24,7 +26,7 @@ namespace RENVOTIX
             return "-" + key + ";";
         }
 
-        public static void DELETE_1<T>(T key, Text szRecords)
+        public static void DELETE_1<T>(T key, StringBuilder szRecords)
         {
             szRecords.Append(DELETE_1(key));
         }
