@@ -62,7 +62,7 @@ namespace RENVOTIX
 				{
 					// Both key hash codes are folded into the tag, so two key pairs may share a
 					// member tag.
-					_SetModified(oModule, (byte)(btTag | SBCKR.MemberTag(oKey.GetHashCode(), oSubKey.GetHashCode())));
+					_SetModified(oModule, (byte)(btTag | CDKChangeRecord.MemberTag(oKey.GetHashCode(), oSubKey.GetHashCode())));
 				};
 			}
 		}
@@ -100,7 +100,7 @@ namespace RENVOTIX
 				IPropertyModule module = (IPropertyModule)oCurValue;
 				module.OnModified = delegate(CPropertyModule oModule, byte btTag1)
 				{
-					_SetModified(oModule, (byte)(btTag1 | SBCKR.MemberTag(oKey.GetHashCode(), oSubKey.GetHashCode())));
+					_SetModified(oModule, (byte)(btTag1 | CDKChangeRecord.MemberTag(oKey.GetHashCode(), oSubKey.GetHashCode())));
 				};
 			}
 		}

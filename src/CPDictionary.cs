@@ -26,7 +26,7 @@ namespace RENVOTIX
 			set
 			{
 				m_oItems[key] = value;
-				_OnItemChanged(MELREDEX.DELETE_1(key), MELREDEX.ADD_1(key));
+				_OnItemChanged(CChangeRecord.DELETE_1(key), CChangeRecord.ADD_1(key));
 			}
 		}
 
@@ -77,12 +77,12 @@ namespace RENVOTIX
 		public void Add(TKey key, TValue value)
 		{
 			m_oItems.Add(key, value);
-			_OnItemChanged(MELREDEX.ADD_1(key));
+			_OnItemChanged(CChangeRecord.ADD_1(key));
 		}
 		public void Add(KeyValuePair<TKey, TValue> item)
 		{
 			m_oItems.Add(item.Key, item.Value);
-			_OnItemChanged(MELREDEX.ADD_1(item.Key));
+			_OnItemChanged(CChangeRecord.ADD_1(item.Key));
 		}
 		public void Clear()
 		{
@@ -97,10 +97,10 @@ namespace RENVOTIX
 			{
 				// All deletes are gathered into one buffer, giving a single change notification
 				// for the whole clear.
-				StringBuilder szDelete = new StringBuilder(MELREDEX.MAX_BUFFER_LENGTH);
+				StringBuilder szDelete = new StringBuilder(CChangeRecord.MAX_BUFFER_LENGTH);
 				foreach (TKey key in m_oItems.Keys)
 				{
-					MELREDEX.DELETE_1(key, szDelete);
+					CChangeRecord.DELETE_1(key, szDelete);
 				}
 				_OnItemChanged(szDelete.ToString());
 			}
@@ -134,7 +134,7 @@ namespace RENVOTIX
 		{
 			if (m_oItems.Remove(key))
 			{
-				_OnItemChanged(MELREDEX.DELETE_1(key));
+				_OnItemChanged(CChangeRecord.DELETE_1(key));
 				return true;
 			}
 			return false;
@@ -146,7 +146,7 @@ namespace RENVOTIX
 		{
 			if (m_oItems.Remove(item.Key))
 			{
-				_OnItemChanged(MELREDEX.DELETE_1(item.Key));
+				_OnItemChanged(CChangeRecord.DELETE_1(item.Key));
 				return true;
 			}
 			return false;
@@ -168,7 +168,7 @@ namespace RENVOTIX
 				{
 					((CPropertyModule)(object)item.Value).OnModified = delegate(CPropertyModule oModule, byte btTag)
 					{
-						_OnItemChanged(oModule, (byte)(btTag | MELREDEX.MemberTag(item.Key.GetHashCode())));
+						_OnItemChanged(oModule, (byte)(btTag | CChangeRecord.MemberTag(item.Key.GetHashCode())));
 					};
 				}
 			}

@@ -48,17 +48,17 @@ namespace RENVOTIX
 		{
 			if (m_oItems.Add(item))
 			{
-				_OnItemChanged(MELREDEX.ADD_1(item.GetHashCode()));
+				_OnItemChanged(CChangeRecord.ADD_1(item.GetHashCode()));
 				return true;
 			}
 			return false;
 		}
 		public void Clear()
 		{
-			StringBuilder szDelete = new StringBuilder(MELREDEX.MAX_BUFFER_LENGTH);
+			StringBuilder szDelete = new StringBuilder(CChangeRecord.MAX_BUFFER_LENGTH);
 			foreach (T value in m_oItems)
 			{
-				MELREDEX.DELETE_1(value.GetHashCode(), szDelete);
+				CChangeRecord.DELETE_1(value.GetHashCode(), szDelete);
 			}
 			m_oItems.Clear();
 			_OnItemChanged(szDelete.ToString());
@@ -86,10 +86,10 @@ namespace RENVOTIX
 		public void ExceptWith(IEnumerable<T> other)
 		{
 			m_oItems.ExceptWith(other);
-			StringBuilder szDelete = new StringBuilder(MELREDEX.MAX_BUFFER_LENGTH);
+			StringBuilder szDelete = new StringBuilder(CChangeRecord.MAX_BUFFER_LENGTH);
 			foreach (T value in other)
 			{
-				MELREDEX.DELETE_1(value.GetHashCode(), szDelete);
+				CChangeRecord.DELETE_1(value.GetHashCode(), szDelete);
 			}
 			_OnItemChanged(szDelete.ToString());
 		}
@@ -130,7 +130,7 @@ namespace RENVOTIX
 		{
 			if (m_oItems.Remove(item))
 			{
-				_OnItemChanged(MELREDEX.DELETE_1(item.GetHashCode()));
+				_OnItemChanged(CChangeRecord.DELETE_1(item.GetHashCode()));
 				return true;
 			}
 			return false;
@@ -151,10 +151,10 @@ namespace RENVOTIX
 		public void UnionWith(IEnumerable<T> other)
 		{
 			m_oItems.UnionWith(other);
-			StringBuilder szAdd = new StringBuilder(MELREDEX.MAX_BUFFER_LENGTH);
+			StringBuilder szAdd = new StringBuilder(CChangeRecord.MAX_BUFFER_LENGTH);
 			foreach (T value in other)
 			{
-				MELREDEX.ADD_1(value.GetHashCode(), szAdd);
+				CChangeRecord.ADD_1(value.GetHashCode(), szAdd);
 			}
 			_OnItemChanged(szAdd.ToString());
 		}
@@ -165,7 +165,7 @@ namespace RENVOTIX
 		void ICollection<T>.Add(T item)
 		{
 			m_oItems.Add(item);
-			_OnItemChanged(MELREDEX.ADD_1(item.GetHashCode()));
+			_OnItemChanged(CChangeRecord.ADD_1(item.GetHashCode()));
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()
@@ -182,19 +182,19 @@ namespace RENVOTIX
 		/// </summary>
 		private string _Records(HashSet<T> oBefore)
 		{
-			StringBuilder szRecords = new StringBuilder(MELREDEX.MAX_BUFFER_LENGTH);
+			StringBuilder szRecords = new StringBuilder(CChangeRecord.MAX_BUFFER_LENGTH);
 			foreach (T value in oBefore)
 			{
 				if (!m_oItems.Contains(value))
 				{
-					MELREDEX.DELETE_1(value.GetHashCode(), szRecords);
+					CChangeRecord.DELETE_1(value.GetHashCode(), szRecords);
 				}
 			}
 			foreach (T value in m_oItems)
 			{
 				if (!oBefore.Contains(value))
 				{
-					MELREDEX.ADD_1(value.GetHashCode(), szRecords);
+					CChangeRecord.ADD_1(value.GetHashCode(), szRecords);
 				}
 			}
 			return szRecords.ToString();
@@ -212,7 +212,7 @@ namespace RENVOTIX
 					CPropertyModule oModule = oItem as CPropertyModule;
 					oModule.OnModified = delegate(CPropertyModule oChangedModule, byte btTag)
 					{
-						_OnItemChanged(oChangedModule, (byte)(btTag | MELREDEX.MemberTag(oItem.GetHashCode())));
+						_OnItemChanged(oChangedModule, (byte)(btTag | CChangeRecord.MemberTag(oItem.GetHashCode())));
 					};
 				}
 			}

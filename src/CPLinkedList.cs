@@ -64,53 +64,53 @@ namespace RENVOTIX
 			m_oItems.AddLast(item);
 			// The position recorded for an append is the new last index: after the third item,
 			// Count is 3 and the index is 2.
-			_OnItemChanged(MELREDEX.ADD_1(!m_bIsPropertyModule ? (m_oItems.Count - 1) : 0));
+			_OnItemChanged(CChangeRecord.ADD_1(!m_bIsPropertyModule ? (m_oItems.Count - 1) : 0));
 		}
 		public LinkedListNode<T> AddAfter(LinkedListNode<T> node, T value)
 		{
 			LinkedListNode<T> oNode = m_oItems.AddAfter(node, value);
 			// AddAfter, AddBefore and AddLast all record the last index rather than the index
 			// where the node actually went.
-			_OnItemChanged(MELREDEX.ADD_1(!m_bIsPropertyModule ? (m_oItems.Count - 1) : 0));
+			_OnItemChanged(CChangeRecord.ADD_1(!m_bIsPropertyModule ? (m_oItems.Count - 1) : 0));
 			return oNode;
 		}
 		public void AddAfter(LinkedListNode<T> node, LinkedListNode<T> newNode)
 		{
 			m_oItems.AddAfter(node, newNode);
-			_OnItemChanged(MELREDEX.ADD_1(!m_bIsPropertyModule ? (m_oItems.Count - 1) : 0));
+			_OnItemChanged(CChangeRecord.ADD_1(!m_bIsPropertyModule ? (m_oItems.Count - 1) : 0));
 		}
 		public LinkedListNode<T> AddBefore(LinkedListNode<T> node, T value)
 		{
 			LinkedListNode<T> oNode = m_oItems.AddBefore(node, value);
-			_OnItemChanged(MELREDEX.ADD_1(!m_bIsPropertyModule ? (m_oItems.Count - 1) : 0));
+			_OnItemChanged(CChangeRecord.ADD_1(!m_bIsPropertyModule ? (m_oItems.Count - 1) : 0));
 			return oNode;
 		}
 		public void AddBefore(LinkedListNode<T> node, LinkedListNode<T> newNode)
 		{
 			m_oItems.AddBefore(node, newNode);
-			_OnItemChanged(MELREDEX.ADD_1(!m_bIsPropertyModule ? (m_oItems.Count - 1) : 0));
+			_OnItemChanged(CChangeRecord.ADD_1(!m_bIsPropertyModule ? (m_oItems.Count - 1) : 0));
 		}
 		public LinkedListNode<T> AddFirst(T value)
 		{
 			LinkedListNode<T> oNode = m_oItems.AddFirst(value);
-			_OnItemChanged(MELREDEX.ADD_1(0));
+			_OnItemChanged(CChangeRecord.ADD_1(0));
 			return oNode;
 		}
 		public void AddFirst(LinkedListNode<T> node)
 		{
 			m_oItems.AddFirst(node);
-			_OnItemChanged(MELREDEX.ADD_1(0));
+			_OnItemChanged(CChangeRecord.ADD_1(0));
 		}
 		public LinkedListNode<T> AddLast(T value)
 		{
 			LinkedListNode<T> oNode = m_oItems.AddLast(value);
-			_OnItemChanged(MELREDEX.ADD_1(!m_bIsPropertyModule ? (m_oItems.Count - 1) : 0));
+			_OnItemChanged(CChangeRecord.ADD_1(!m_bIsPropertyModule ? (m_oItems.Count - 1) : 0));
 			return oNode;
 		}
 		public void AddLast(LinkedListNode<T> node)
 		{
 			m_oItems.AddLast(node);
-			_OnItemChanged(MELREDEX.ADD_1(!m_bIsPropertyModule ? (m_oItems.Count - 1) : 0));
+			_OnItemChanged(CChangeRecord.ADD_1(!m_bIsPropertyModule ? (m_oItems.Count - 1) : 0));
 		}
 		/// <summary>
 		/// One delete record per index from 0 up to Count minus one is gathered into a single
@@ -119,10 +119,10 @@ namespace RENVOTIX
 		public void Clear()
 		{
 			int nCount = m_oItems.Count;
-			StringBuilder szDelete = new StringBuilder(MELREDEX.MAX_BUFFER_LENGTH);
+			StringBuilder szDelete = new StringBuilder(CChangeRecord.MAX_BUFFER_LENGTH);
 			for (int i = 0; i < nCount; ++i)
 			{
-				MELREDEX.DELETE_1(!m_bIsPropertyModule ? i : 0, szDelete);
+				CChangeRecord.DELETE_1(!m_bIsPropertyModule ? i : 0, szDelete);
 			}
 			m_oItems.Clear();
 			_OnItemChanged(szDelete.ToString());
@@ -173,7 +173,7 @@ namespace RENVOTIX
 				{
 					for (int i = m_oItems.Count; i > 0; --i)
 					{
-						_OnItemChanged(MELREDEX.ASSIGNMENT_1(m_bIsPropertyModule ? 0 : (i - 1)));
+						_OnItemChanged(CChangeRecord.ASSIGNMENT_1(m_bIsPropertyModule ? 0 : (i - 1)));
 						if (!ReferenceEquals(node, oNext))
 						{
 							break;
@@ -183,19 +183,19 @@ namespace RENVOTIX
 				}
 				// The delete is recorded at the last original index: removing from three items
 				// records index 2.
-				_OnItemChanged(MELREDEX.DELETE_1(!m_bIsPropertyModule ? (nCount - 1) : 0));
+				_OnItemChanged(CChangeRecord.DELETE_1(!m_bIsPropertyModule ? (nCount - 1) : 0));
 			}
 		}
 		public void RemoveFirst()
 		{
 			m_oItems.RemoveFirst();
-			_OnItemChanged(MELREDEX.DELETE_1(0));
+			_OnItemChanged(CChangeRecord.DELETE_1(0));
 		}
 		public void RemoveLast()
 		{
 			m_oItems.RemoveLast();
 			// Count is read after the removal, so it already equals the removed last index.
-			_OnItemChanged(MELREDEX.DELETE_1(!m_bIsPropertyModule ? m_oItems.Count : 0));
+			_OnItemChanged(CChangeRecord.DELETE_1(!m_bIsPropertyModule ? m_oItems.Count : 0));
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()
@@ -217,7 +217,7 @@ namespace RENVOTIX
 					oModule.OnModified = delegate (CPropertyModule oChangedModule, byte btTag)
 					{
 						// The tag carries the module's own position at the time it changes.
-						_OnItemChanged(oChangedModule, (byte)(btTag | MELREDEX.MemberTag(m_oItems.TakeWhile(o => !ReferenceEquals(o, oItem)).Count())));
+						_OnItemChanged(oChangedModule, (byte)(btTag | CChangeRecord.MemberTag(m_oItems.TakeWhile(o => !ReferenceEquals(o, oItem)).Count())));
 					};
 				}
 			}

@@ -16,9 +16,9 @@ namespace RENVOTIX
         public CPropertyObjectModule Owner { get; private set; }
 
         /// <summary>
-        /// The change records not yet taken: strings from MELREDEX, bytes from CPDKDictionary, and
-        /// for a modify with values before and after, the byte with both flags. The owner reads
-        /// and clears them.
+        /// The change records not yet taken: strings from CChangeRecord, bytes from CPDKDictionary,
+        /// and for a modify with values before and after, the byte with both flags. The owner
+        /// reads and clears them.
         /// </summary>
         public List<object> Records { get; } = new List<object>();
 

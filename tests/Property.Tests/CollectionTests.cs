@@ -107,7 +107,7 @@ namespace Property.Tests
             m_oCalls.Clear();
 
             oHeld.OnModified(oHeld, 1);
-            Assert.Equal((oHeld, (byte)(1 | MELREDEX.MemberTag(2))), m_oCalls.Single());
+            Assert.Equal((oHeld, (byte)(1 | CChangeRecord.MemberTag(2))), m_oCalls.Single());
 
             CPropertyObjectModule oPaired = new CPropertyObjectModule(1);
             CPDKDictionary<int, int, CPropertyModule> oDKDictionary = new CPDKDictionary<int, int, CPropertyModule>(3);
@@ -116,7 +116,7 @@ namespace Property.Tests
             m_oCalls.Clear();
 
             oPaired.OnModified(oPaired, 1);
-            Assert.Equal((oPaired, (byte)(1 | SBCKR.MemberTag(4, 5))), m_oCalls.Single());
+            Assert.Equal((oPaired, (byte)(1 | CDKChangeRecord.MemberTag(4, 5))), m_oCalls.Single());
 
             oDKDictionary.Remove(4);
             Assert.Null(oPaired.OnModified);
@@ -127,7 +127,7 @@ namespace Property.Tests
             oSet.SetChangedDelegate(m_oOwner, _OnChanged);
             m_oCalls.Clear();
             oInSet.OnModified(oInSet, 1);
-            Assert.Equal((oInSet, (byte)(1 | MELREDEX.MemberTag(oInSet.GetHashCode()))), m_oCalls.Single());
+            Assert.Equal((oInSet, (byte)(1 | CChangeRecord.MemberTag(oInSet.GetHashCode()))), m_oCalls.Single());
 
             // A module in a linked list is tagged with its own position.
             CPropertyModule oFirst = new CPropertyObjectModule(1);
@@ -135,7 +135,7 @@ namespace Property.Tests
             oList.SetChangedDelegate(m_oOwner, _OnChanged);
             m_oCalls.Clear();
             oFirst.OnModified(oFirst, 1);
-            Assert.Equal((oFirst, (byte)(1 | MELREDEX.MemberTag(0))), m_oCalls.Single());
+            Assert.Equal((oFirst, (byte)(1 | CChangeRecord.MemberTag(0))), m_oCalls.Single());
         }
 
         [Fact]

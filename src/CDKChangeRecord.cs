@@ -3,11 +3,11 @@ namespace RENVOTIX
     /// <summary>
     /// Member tags for values held under two keys.
     /// </summary>
-    public static class SBCKR
+    public static class CDKChangeRecord
     {
         public static byte MemberTag(int nKey, int nSubKey)
         {
-            return MELREDEX.MemberTag(nKey * 31 + nSubKey);
+            return CChangeRecord.MemberTag(nKey * 31 + nSubKey);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace RENVOTIX
     /// delete and "=index;" for an assignment; and the member tags that mark a change inside a held
     /// module.
     /// </summary>
-    public static class MELREDEX
+    public static class CChangeRecord
     {
         public const int MAX_BUFFER_LENGTH = 256;
 
