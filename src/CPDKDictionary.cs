@@ -349,15 +349,15 @@ namespace RENVOTIX
 		private partial class Enumerator : IEnumerator<SDoubleKeyValue<TKey, TSubKey, TValue>>, IEnumerator, IDisposable
 		{
 			private readonly CPDKDictionary<TKey, TSubKey, TValue> m_oOwner;
-			private IEnumerator<KeyValuePair<TKey, CSubDictionary<TSubKey, TValue>>> m_oEnumerator1;
-			private IEnumerator<KeyValuePair<TSubKey, TValue>> m_oEnumerator2;
+			private IEnumerator<KeyValuePair<TKey, CSubDictionary<TSubKey, TValue>>> m_oKeyEnumerator;
+			private IEnumerator<KeyValuePair<TSubKey, TValue>> m_oSubKeyEnumerator;
 
 			public SDoubleKeyValue<TKey, TSubKey, TValue> Current
 			{
 				get
 				{
-					KeyValuePair<TKey, CSubDictionary<TSubKey, TValue>> oKeyVal = m_oEnumerator1.Current;
-					KeyValuePair<TSubKey, TValue> oSubKeyVal = m_oEnumerator2.Current;
+					KeyValuePair<TKey, CSubDictionary<TSubKey, TValue>> oKeyVal = m_oKeyEnumerator.Current;
+					KeyValuePair<TSubKey, TValue> oSubKeyVal = m_oSubKeyEnumerator.Current;
 					return new SDoubleKeyValue<TKey, TSubKey, TValue>(oKeyVal.Key, oSubKeyVal.Key, oSubKeyVal.Value);
 				}
 			}
@@ -372,16 +372,16 @@ namespace RENVOTIX
 
 			public void Dispose()
 			{
-				if (null != m_oEnumerator1)
+				if (null != m_oKeyEnumerator)
 				{
-					m_oEnumerator1.Dispose();
+					m_oKeyEnumerator.Dispose();
 				}
-				m_oEnumerator1 = null;
-				if (null != m_oEnumerator2)
+				m_oKeyEnumerator = null;
+				if (null != m_oSubKeyEnumerator)
 				{
-					m_oEnumerator2.Dispose();
+					m_oSubKeyEnumerator.Dispose();
 				}
-				m_oEnumerator2 = null;
+				m_oSubKeyEnumerator = null;
 			}
 			/// <summary>
 			/// The outer enumerator is created lazily on the first call; after Reset it starts over
@@ -389,24 +389,24 @@ namespace RENVOTIX
 			/// </summary>
 			public bool MoveNext()
 			{
-				if (null == m_oEnumerator1)
+				if (null == m_oKeyEnumerator)
 				{
-					m_oEnumerator1 = m_oOwner.m_oItems.GetEnumerator();
+					m_oKeyEnumerator = m_oOwner.m_oItems.GetEnumerator();
 				}
-				while (null == m_oEnumerator2)
+				while (null == m_oSubKeyEnumerator)
 				{
-					if (!m_oEnumerator1.MoveNext())
+					if (!m_oKeyEnumerator.MoveNext())
 					{
 						return false;
 					}
-					m_oEnumerator2 = m_oEnumerator1.Current.Value.GetEnumerator();
+					m_oSubKeyEnumerator = m_oKeyEnumerator.Current.Value.GetEnumerator();
 				}
 				// When a sub-dictionary is exhausted, recursing moves to the next first key; the
 				// depth can grow by one for each consecutive empty sub-dictionary.
-				if (!m_oEnumerator2.MoveNext())
+				if (!m_oSubKeyEnumerator.MoveNext())
 				{
-					m_oEnumerator2.Dispose();
-					m_oEnumerator2 = null;
+					m_oSubKeyEnumerator.Dispose();
+					m_oSubKeyEnumerator = null;
 					return MoveNext();
 				}
 				return true;
@@ -416,8 +416,8 @@ namespace RENVOTIX
 			/// </summary>
 			public void Reset()
 			{
-				m_oEnumerator1 = null;
-				m_oEnumerator2 = null;
+				m_oKeyEnumerator = null;
+				m_oSubKeyEnumerator = null;
 			}
 		}
 	}
