@@ -90,15 +90,13 @@ namespace RENVOTIX
 
 			// These checks test the runtime type of each value instead of m_bIsPropertyModule, so
 			// a null value is skipped on either side.
-			if (oPrevValue is IPropertyModule)
+			if (oPrevValue is IPropertyModule oPrevModule)
 			{
-				IPropertyModule module = (IPropertyModule)oPrevValue;
-				module.OnModified = null;
+				oPrevModule.OnModified = null;
 			}
-			if (oCurValue is IPropertyModule)
+			if (oCurValue is IPropertyModule oCurModule)
 			{
-				IPropertyModule module = (IPropertyModule)oCurValue;
-				module.OnModified = delegate(CPropertyModule oModule, byte btTag1)
+				oCurModule.OnModified = delegate(CPropertyModule oModule, byte btTag1)
 				{
 					_SetModified(oModule, (byte)(btTag1 | CDKChangeRecord.MemberTag(oKey.GetHashCode(), oSubKey.GetHashCode())));
 				};

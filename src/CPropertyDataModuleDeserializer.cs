@@ -38,8 +38,7 @@ namespace RENVOTIX
         /// </summary>
         static CPropertyDataModuleDeserializer()
         {
-            System.Reflection.FieldInfo[] oFieldInfos = typeof(T).GetFields();
-            foreach (var oFieldInfo in oFieldInfos)
+            foreach (var oFieldInfo in typeof(T).GetFields())
             {
                 CPropertyIDAttribute oAttribute = oFieldInfo.GetCustomAttribute<CPropertyIDAttribute>();
                 if (oAttribute == null)
@@ -91,15 +90,13 @@ namespace RENVOTIX
         public void Unmarshal(COctStream os, byte btSerializerTag)
         {
             COctStream oDataField = null;
-            bool bValid;
 
             switch (btSerializerTag)
             {
                 // BRIEF carries the whole object inside a nested stream and always replaces
                 // m_oData with a fresh instance; if the nested read fails, the old object is kept.
                 case COctSerializer<T>.BRIEF:
-                    bValid = os.ReadValueEx<COctStream>(ref oDataField);
-                    if (bValid == true)
+                    if (os.ReadValueEx(ref oDataField))
                         new CStructPropertyModuleDeserializer<T>(m_oData = Activator.CreateInstance<T>()).Unmarshal(oDataField, null);
                     break;
 
@@ -109,9 +106,7 @@ namespace RENVOTIX
                     if (m_oData == null)
                         m_oData = Activator.CreateInstance<T>();
 
-                    CStructPropertyModuleDeserializer<T> oDeserializer = new CStructPropertyModuleDeserializer<T>(m_oData);
-
-                    oDeserializer.Unmarshal(os, null);
+                    new CStructPropertyModuleDeserializer<T>(m_oData).Unmarshal(os, null);
                     break;
             }
         }

@@ -75,8 +75,7 @@ namespace RENVOTIX
         /// </summary>
         private void _MarshalModules(COctStream os, ICollection<IPropertyModuleSerializer> oModules)
         {
-            ushort modulesCount = (ushort)oModules.Count;
-            if (modulesCount == 0)
+            if (oModules.Count == 0)
             {
                 return;
             }
@@ -135,8 +134,7 @@ namespace RENVOTIX
         public ICollection<IPropertyModuleSerializer> GetChangedModules()
         {
             List<IPropertyModuleSerializer> changedModules = new List<IPropertyModuleSerializer>();
-            ICollection<IPropertyModuleSerializer> modules = ModuleSerializers.Values;
-            foreach(IPropertyModuleSerializer module in modules)
+            foreach(IPropertyModuleSerializer module in ModuleSerializers.Values)
             {
                 if (module.IsAnyFieldChanged())
                 {
@@ -157,8 +155,7 @@ namespace RENVOTIX
         /// </summary>
         public void MarshalChangedModules(COctStream os)
         {
-            ICollection<IPropertyModuleSerializer> modules = ModuleSerializers.Values;
-            foreach(IPropertyModuleSerializer module in modules)
+            foreach(IPropertyModuleSerializer module in ModuleSerializers.Values)
             {
                 if (module.IsAnyFieldChanged())
                 {
@@ -177,8 +174,7 @@ namespace RENVOTIX
             {
                 return;
             }
-            ICollection<IPropertyModuleSerializer> modules = ModuleSerializers.Values;
-            foreach(IPropertyModuleSerializer module in modules)
+            foreach(IPropertyModuleSerializer module in ModuleSerializers.Values)
             {
                 module.ResetChangedFields();
             }
